@@ -1,0 +1,64 @@
+using System;
+using System.Runtime.InteropServices;
+using MelroBex.Handlers.Element.Definitions;
+
+namespace MelroBex.Handlers.Element
+{
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct TZonePlacement
+    {
+        private readonly IntPtr intPtr;
+        public double PosX;
+        public double PosY;
+        public double RefPosX;
+        public double RefPosY;
+
+        public void AddRelatedElement(TElementType type, TStringId id)
+        {
+            NativeIterface.ZonePlacement_AddRelatedElement(this.intPtr, type, id);
+        }
+
+        public void AddRelatedWallPart(TZoneWallPart part)
+        {
+            NativeIterface.ZonePlacement_AddRelatedWallPart(this.intPtr, part);
+        }
+
+        public void AddRelatedBeamPart(TZoneBeamPart part)
+        {
+            NativeIterface.ZonePlacement_AddRelatedBeamPart(this.intPtr, part);
+        }
+    }
+
+    public class TZoneInfo : TElementInfo
+    {
+        public TZoneAttributes Attributes;		
+        public TZonePlacement Placement;
+        public TZoneQuantities Quantities;
+
+        internal TZoneInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details)
+        {
+            if(details.HasFlag(DetailsType.Attributes))
+                NativeIterface.ZoneInfo_GetAttributes(this.intPtr, out this.Attributes);
+            if(details.HasFlag(DetailsType.Placement))
+                NativeIterface.ZoneInfo_GetPlacement(this.intPtr, out this.Placement);
+            if(details.HasFlag(DetailsType.Quantities))
+                NativeIterface.ZoneInfo_GetQuantities(this.intPtr, out this.Quantities);
+
+        }
+
+        internal override void Store()
+        {            
+            base.Store();
+            if(details.HasFlag(DetailsType.Attributes))
+                NativeIterface.ZoneInfo_SetAttributes(this.intPtr, this.Attributes);
+            if(details.HasFlag(DetailsType.Placement))
+                NativeIterface.ZoneInfo_SetPlacement(this.intPtr, this.Placement);
+            if(details.HasFlag(DetailsType.Quantities))
+                NativeIterface.ZoneInfo_SetQuantities(this.intPtr, this.Quantities);
+        }
+
+        public override TElementPlacement? ElementPlacement => null;
+
+        public override TCompositeQuantities? CompositeQuantities => null;
+    }
+}

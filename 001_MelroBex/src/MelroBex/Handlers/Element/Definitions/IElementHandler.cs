@@ -1,0 +1,7 @@
+namespace MelroBex.Handlers.Element.Definitions
+{
+    public interface IElementHandlerBase
+    {
+        TElementOperation GetFeatures(TElementType aType);
+    }
+}

@@ -1,0 +1,10 @@
+namespace MelroBex.UserData
+{
+    public enum TPositionSynchronisation
+    {
+        EPositionSyncNo = 0,
+        EPositionSyncCartesian,
+        EPositionSyncPlane,
+        EPositionSyncElevation
+    }
+}

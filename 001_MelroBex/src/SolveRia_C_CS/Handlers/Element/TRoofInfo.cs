@@ -1,0 +1,42 @@
+using System;
+using MelroBex.Handlers.Element.Definitions;
+
+namespace MelroBex.Handlers.Element {
+
+	public class TRoofInfo : TElementInfo {
+
+		public TRoofAttributes		Attributes;
+		public TRoofPlacement		Placement;
+		public THorizontalStructureQuantities		Quantities;
+
+		internal TRoofInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details) {
+			if (details.HasFlag(DetailsType.Attributes)) {
+				NativeIterface.RoofInfo_GetAttributes(intPtr, out Attributes);
+			}
+			if (details.HasFlag(DetailsType.Placement)) {
+				NativeIterface.RoofInfo_GetPlacement(intPtr, out Placement);
+			}
+			if (details.HasFlag(DetailsType.Quantities)) {
+				NativeIterface.RoofInfo_GetQuantities(intPtr, out Quantities);
+			}
+		}
+
+        internal override void Store() {
+			base.Store();
+
+			if (details.HasFlag(DetailsType.Attributes)) {
+				NativeIterface.RoofInfo_SetAttributes(intPtr, Attributes);
+			}
+			if (details.HasFlag(DetailsType.Placement)) {
+				NativeIterface.RoofInfo_SetPlacement(intPtr, Placement);
+			}
+			if (details.HasFlag(DetailsType.Quantities)) {
+				NativeIterface.RoofInfo_SetQuantities(intPtr, Quantities);
+			}
+		}
+
+        public override TElementPlacement? ElementPlacement => Placement.ElementPlacement;
+
+        public override TCompositeQuantities? CompositeQuantities => Quantities.CompositeQuantities;
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using MelroBex.Handlers.Element.Definitions;
+
+namespace MelroBex.Handlers.Element {
+
+	public class TShellInfo : TElementInfo {
+
+		public TShellAttributes		Attributes;
+		public TShellPlacement		Placement;
+		public THorizontalStructureQuantities		Quantities;
+
+		internal TShellInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details) {
+			if (details.HasFlag(DetailsType.Attributes)) {
+				NativeIterface.ShellInfo_GetAttributes(intPtr, out Attributes);
+			}
+			if (details.HasFlag(DetailsType.Placement)) {
+				NativeIterface.ShellInfo_GetPlacement(intPtr, out Placement);
+			}
+			if (details.HasFlag(DetailsType.Quantities)) {
+				NativeIterface.ShellInfo_GetQuantities(intPtr, out Quantities);
+			}
+		}
+
+        internal override void Store() {
+			base.Store();
+
+			if (details.HasFlag(DetailsType.Attributes)) {
+				NativeIterface.ShellInfo_SetAttributes(intPtr, Attributes);
+			}
+			if (details.HasFlag(DetailsType.Placement)) {
+				NativeIterface.ShellInfo_SetPlacement(intPtr, Placement);
+			}
+			if (details.HasFlag(DetailsType.Quantities)) {
+				NativeIterface.ShellInfo_SetQuantities(intPtr, Quantities);
+			}
+		}
+
+        public override TElementPlacement? ElementPlacement => Placement.ElementPlacement;
+
+        public override TCompositeQuantities? CompositeQuantities => Quantities.CompositeQuantities;
+    }
+}

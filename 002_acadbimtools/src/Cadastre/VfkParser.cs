@@ -1,0 +1,31 @@
+using ExtractedFileArg = acad_bimtools.Common.ExtractedFileArg;
+using System.Runtime.InteropServices;
+
+namespace acad_bimtools.Cadastre
+{
+    public class VfkParser
+    {
+        [DllImport("SolveRia_Common.dll", CallingConvention = CallingConvention.StdCall)]
+        public static extern bool CadastreTools_ParseVfk([MarshalAs(UnmanagedType.LPWStr)] string aVfkFileFullPath,
+            int aUnits = 1, bool aOriginAtCentre = false);
+
+        public bool CreateSvg(ExtractedFileArg vfkFile)
+        {
+            // create svg from vfk file
+            string vfkPath = vfkFile.DownloadFile;
+            int units = 1;
+            bool bOriginAtCentre = false;
+
+            if(vfkFile.Parameters!=null)
+            {
+                string str_units = vfkFile.Parameters["units"];
+                int.TryParse(str_units, out units);
+
+                string str_bOriginAtCentre = vfkFile.Parameters["origin"];
+                bOriginAtCentre = (str_bOriginAtCentre == "1");
+            }
+
+            return CadastreTools_ParseVfk(vfkPath, units, bOriginAtCentre);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TalriTor
+{
+    internal class CommandConfigBrand
+    {
+        public const string BrandSuffix = "";
+    }
+}

@@ -1,0 +1,18 @@
+using MelroBex;
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+
+namespace acad_bimtools.Common
+{
+    public class ExtractedFileArg : EventArgs
+    {
+        public string DownloadFile { get; set; }
+        public string XmlFile { get; set; }
+        public AppToolType AppToolType { get; set; }
+        public NameValueCollection Parameters { get; set; }
+        public IEnumerable<string> AdditionalFiles { get; set; }
+        public Point2D TransformPoint { get; set; }
+        public bool UpdateZoom { get; set; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace acad_bimtools.Common
+{
+    public delegate void ExtractedFileHandler(object sender, ExtractedFileArg e);
+}

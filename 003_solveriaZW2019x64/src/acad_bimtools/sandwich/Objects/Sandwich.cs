@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+
+namespace acad_bimtools.Sandwich.Objects
+{
+    /// <summary>
+    /// Tato třída slouží k definici XML skladby
+    /// </summary>
+    public class Sandwich
+    {
+        public string Name { get; set; }
+
+        public string Guid { get; set; }
+
+        public string Manufacturer { get; set; }
+
+        public string Description { get; set; }
+
+        public string Url { get; set; }
+
+        public string UValue { get; set; }
+
+        /// <summary>
+        /// "1 - svisla", jinak vodorovna
+        /// </summary>
+        public int SandwichType { get; set; }
+
+        public string Xml { get; set; }
+
+        public double TotalWidth { get; set; }
+        
+        [XmlArray("Materials"), XmlArrayItem("Material")]
+        public List<Material> Materials { get; set; }
+
+        public double Scale { get; set; }
+    }
+}

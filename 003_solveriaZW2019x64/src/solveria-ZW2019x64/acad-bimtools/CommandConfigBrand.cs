@@ -1,0 +1,7 @@
+namespace TalriTor
+{
+    class CommandConfigBrand
+    {
+        public const string BrandSuffix = "";
+    }
+}

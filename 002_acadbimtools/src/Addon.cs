@@ -1,8 +1,6 @@
 using ZwSoft.ZwCAD.ApplicationServices;
 using ZwSoft.ZwCAD.DatabaseServices;
 using MelroBex;
-using TalriTor.Common.Generator;
-using TalriTor.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -171,9 +171,9 @@ namespace acad_bimtools
 
 					var resultBytes = RemoveOldPartAliasesByte(fileBytes);
 
-					string ss = kStartTag + Environment.NewLine;
+					string ss = kStartTag + "\r\n";
 					ss = AddNewAliases(ss);
-					ss += kEndTag + Environment.NewLine;
+					ss += kEndTag + "\r\n";
 					ASCIIEncoding enc = new ASCIIEncoding();
 					byte[] ssBytes = enc.GetBytes(ss);
 					int oldSize = resultBytes.Length;
@@ -260,7 +260,7 @@ namespace acad_bimtools
 		{
 			if (hascommand)
 			{
-				return commandAlias + ",            *" + commandOriginal + Environment.NewLine;
+				return commandAlias + ",            *" + commandOriginal + "\r\n";
 			}
 			else
 				return "";
@@ -503,6 +503,7 @@ namespace acad_bimtools
 								string filepath = Settings.Instance.getZWMenuFile(tmp_lang);
 								Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\n" + filepath);
 								m.Load(filepath, System.Type.Missing);
+								break;
 							}
 							catch (System.Exception ex)
 							{

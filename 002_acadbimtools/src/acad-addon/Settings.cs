@@ -53,7 +53,7 @@ namespace acad_bimtools
 		{
 			get
 			{
-				return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\SolveRia Tools\\";
+				return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SolveRia Tools") + Path.DirectorySeparatorChar;
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace acad_bimtools
 		{
 			get
 			{
-				return System.IO.Path.GetDirectoryName(CurrentAssembly) + "\\";
+				return System.IO.Path.GetDirectoryName(CurrentAssembly) + Path.DirectorySeparatorChar;
 			}
 		}
 
@@ -77,7 +77,7 @@ namespace acad_bimtools
 		{
 			get
 			{
-				string path = RootResourcesDir + "Files\\";
+				string path = RootResourcesDir + "Files" + Path.DirectorySeparatorChar;
 				if (!System.IO.Directory.Exists(path)) System.IO.Directory.CreateDirectory(path);
 				return path;
 			}
@@ -87,7 +87,7 @@ namespace acad_bimtools
 		{
 			get
 			{
-				string path = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("ROAMABLEROOTPREFIX").ToString() + "\\Support\\";
+				string path = Path.Combine(ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("ROAMABLEROOTPREFIX").ToString(), "Support") + Path.DirectorySeparatorChar;
 				if (!System.IO.Directory.Exists(path)) System.IO.Directory.CreateDirectory(path);
 				return path;
 			}
@@ -111,7 +111,7 @@ namespace acad_bimtools
 		{
 			get
 			{
-				return Path.GetFullPath(Path.Combine(CurrentAssemblyDir, "..\\Blocks\\"));
+				return Path.GetFullPath(Path.Combine(CurrentAssemblyDir, "..", "Blocks")) + Path.DirectorySeparatorChar;
 			}
 		}
 
@@ -129,7 +129,7 @@ namespace acad_bimtools
 		{
 			get
 			{
-				return Path.GetFullPath(Path.Combine(CurrentAssemblyDir, "..\\Resources\\"));
+				return Path.GetFullPath(Path.Combine(CurrentAssemblyDir, "..", "Resources")) + Path.DirectorySeparatorChar;
 			}
 		}
 		public string WritableResourcesDir

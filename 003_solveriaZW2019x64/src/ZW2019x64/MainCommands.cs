@@ -6,7 +6,7 @@ using acad_bimtools.Room;
 using acad_bimtools.Sandwich;
 using acad_bimtools.Setting;
 using MelroBex;
-using MelroBex.Addon;
+using static MelroBex.Addon;
 using TalriTor.Common;
 using System;
 using System.Diagnostics;

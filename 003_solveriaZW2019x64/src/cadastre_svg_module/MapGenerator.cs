@@ -1,6 +1,5 @@
 using TalriTor.Common;
 using MelroBex;
-using MelroBex.Helpers;
 using TalriTor;
 using Newtonsoft.Json;
 using System;
@@ -15,7 +14,6 @@ using ZwSoft.ZwCAD.Geometry;
 using acad_bimtools.Common;
 using acad_bimtools.Common.Generator;
 using acad_bimtools.Cadastre.Objects;
-using acad_bimtools.RDF.VFK;
 using Group = acad_bimtools.Cadastre.Objects.Group;
 using Line = ZwSoft.ZwCAD.DatabaseServices.Line;
 using Circle = ZwSoft.ZwCAD.DatabaseServices.Circle;
@@ -345,6 +343,14 @@ namespace acad_bimtools.Cadastre
                         br.ScaleFactors = new Scale3d(multiply, multiply, 1.0);
                         modelSpace.AppendEntity(br);
                         tx.AddNewlyCreatedDBObject(br, true);
+                    }
+                }
+                else
+                {
+                    var id = int.Parse(use.GetSymbolId().Replace("BT_symbol_", ""));
+                    if (id < 1001 || id > 1015)
+                    {
+                        targetDoc.Editor.WriteMessage($"\nMissingSymbol:{use.GetSymbolId()}");
                     }
                 }
 

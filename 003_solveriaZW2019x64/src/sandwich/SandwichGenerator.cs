@@ -451,10 +451,10 @@ namespace acad_bimtools.Sandwich
 
                                 BlockEntityJig ji = new BlockEntityJig(ed.CurrentUserCoordinateSystem, tr, blockref, dvojice);
 
-                                PromptResult pr = ji.Run();
+                                PromptStatus pr = ji.Run();
 
                                 //pri stisku ESC se transakce nepotvrdi
-                                if (pr.Status != PromptStatus.OK)
+                                if (pr != PromptStatus.OK)
                                 {
                                     return;
                                 }

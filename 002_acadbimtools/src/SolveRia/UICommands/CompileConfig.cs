@@ -21,6 +21,7 @@ namespace TalriTor
         public const bool HasLandano = false;
         public const bool HasSettings = true;
         public const bool HasKiReal = false;
+        public const bool HasMelvaTo = false;
         public const bool HasSigning = true;
         public const bool HasTeamSystem = false;
     }

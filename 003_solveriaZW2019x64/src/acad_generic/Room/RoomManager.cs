@@ -14,6 +14,8 @@ using acad_bimtools.Properties;
 
 namespace acad_bimtools.Room
 {
+    using Settings = acad_bimtools.Properties.Settings;
+
     public class RoomManager
     {
         const string annoScalesDict = "ACDB_ANNOTATIONSCALES";
@@ -303,7 +305,7 @@ namespace acad_bimtools.Room
                         var block = bt[BlockTableRecord.ModelSpace].GetObject(OpenMode.ForWrite) as BlockTableRecord;
                         try
                         {
-                            if (block.ExtensionDictionary != ObjectId.Null)
+                            if (block.ExtensionDictionary == ObjectId.Null)
                             {
                                 try
                                 {

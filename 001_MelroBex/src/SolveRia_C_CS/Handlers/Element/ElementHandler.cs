@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using MelroBex.Handlers.Element.Definitions;
 
@@ -55,6 +56,13 @@ namespace MelroBex.Handlers.Element {
 
         public virtual IZoneHandler GetZoneHandler() {
             return null;
+        }
+
+        public virtual IEnumerable<string> ListElements(TElementType type) {
+            return new List<string>();
+        }
+
+        public virtual void DeleteElements(TElementType type, ConstStringVector ids) {
         }
 
         public virtual bool HandleRequest (HTTPRequestCallback cb, HTTPRequest request, IntPtr nativeHandler) {

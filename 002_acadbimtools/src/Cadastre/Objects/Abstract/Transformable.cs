@@ -16,7 +16,7 @@ namespace acad_bimtools.Cadastre.Objects.Abstract
             double rotation = 0;
             if (!string.IsNullOrEmpty(Transform))
             {
-                var mrotation = Regex.Match(Transform, "rotate\\(([0-9.]+)");
+                var mrotation = Regex.Match(Transform, "rotate\\(([-+]?[0-9.]+)");
                 if (mrotation.Success)
                 {
                     try

@@ -1,0 +1,7 @@
+namespace MelroBex
+{
+	public struct LangInfo
+	{
+		public string iShortCode;
+	}
+}

@@ -1,0 +1,6 @@
+namespace MelroBex.Handlers
+{
+	public abstract class AddonHandlerBase
+	{
+	}
+}

@@ -1,0 +1,16 @@
+using MelroBex.Handlers.Element.Definitions;
+
+namespace MelroBex.Handlers.Element
+{
+	public struct TLampPlacement
+	{
+		public TElementPlacement ElementPlacement;
+	}
+
+	public struct TColorStruct
+	{
+		public double Red;
+		public double Green;
+		public double Blue;
+	}
+}

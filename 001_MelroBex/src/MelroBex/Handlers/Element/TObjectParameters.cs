@@ -1,0 +1,9 @@
+using System;
+
+namespace MelroBex.Handlers.Element
+{
+	public struct TObjectParameters
+	{
+		private readonly IntPtr intPtrParameters;
+	}
+}

@@ -1,0 +1,67 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+// Runs the stand-in ZWCAD program (stubs/zwcad, built with the solution) with the plug-in, typed as a user does.
+// The addon config is the plug-in's own file (<CommonApplicationData>/SolveRia/ZWCAD/<user>/config.ini), so the
+// tests that use it run one after another.
+[CollectionDefinition("zwcad", DisableParallelization = true)]
+public class ZwcadCollection { }
+
+public class ZwcadHost : IDisposable
+{
+	public readonly string Folder = Path.Combine(Path.GetTempPath(), "zwcad-" + Guid.NewGuid().ToString("N"));
+	private readonly string configFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+		"SolveRia", "ZWCAD", Environment.UserName, "config.ini");
+	private readonly string savedConfig;
+
+	public ZwcadHost(string config = "lang=cs\n")
+	{
+		Directory.CreateDirectory(Folder);
+		Directory.CreateDirectory(Path.GetDirectoryName(configFile));
+		savedConfig = File.Exists(configFile) ? File.ReadAllText(configFile) : null;
+		File.WriteAllText(configFile, config.Replace("<catalogue>", Catalogue));
+	}
+
+	// the catalogue folder of the core's stand-in: <Catalogue>/<module id>/ holds the files a module "downloads"
+	public string Catalogue => Path.Combine(Folder, "catalogue");
+
+	public string Module(int id)
+	{
+		string path = Path.Combine(Catalogue, id.ToString());
+		Directory.CreateDirectory(path);
+		return path;
+	}
+
+	public string Run(string input)
+	{
+		string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "stubs", "zwcad", "bin", "Debug", "zwcad.exe"));
+		var start = new ProcessStartInfo("mono", "\"" + exe + "\"")
+		{
+			UseShellExecute = false,
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+			WorkingDirectory = Folder
+		};
+		start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(Folder, "config");
+		start.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(Folder, "data");
+		using (Process zwcad = Process.Start(start))
+		{
+			zwcad.StandardInput.Write(input);
+			zwcad.StandardInput.Close();
+			string output = zwcad.StandardOutput.ReadToEnd();
+			zwcad.WaitForExit();
+			return output;
+		}
+	}
+
+	public void Dispose()
+	{
+		if (savedConfig != null)
+			File.WriteAllText(configFile, savedConfig);
+		else
+			File.Delete(configFile);
+		Directory.Delete(Folder, true);
+	}
+}

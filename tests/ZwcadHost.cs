@@ -34,7 +34,8 @@ public class ZwcadHost : IDisposable
 		return path;
 	}
 
-	public string Run(string input)
+	// path: a folder put first on the program's PATH
+	public string Run(string input, string path = null)
 	{
 		string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "stubs", "zwcad", "bin", "Debug", "zwcad.exe"));
 		var start = new ProcessStartInfo("mono", "\"" + exe + "\"")
@@ -46,13 +47,18 @@ public class ZwcadHost : IDisposable
 		};
 		start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(Folder, "config");
 		start.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(Folder, "data");
+		if (path != null)
+			start.EnvironmentVariables["PATH"] = path + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH");
 		using (Process zwcad = Process.Start(start))
 		{
+			var output = zwcad.StandardOutput.ReadToEndAsync();
 			zwcad.StandardInput.Write(input);
 			zwcad.StandardInput.Close();
-			string output = zwcad.StandardOutput.ReadToEnd();
+			// a dialog that waits for a person would hold the program: end it, the test then fails on its output
+			if (!zwcad.WaitForExit(120000))
+				zwcad.Kill();
 			zwcad.WaitForExit();
-			return output;
+			return output.Result;
 		}
 	}
 

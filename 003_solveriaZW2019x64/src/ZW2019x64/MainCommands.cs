@@ -181,6 +181,8 @@ namespace acad_bimtools
                 string uri = string.Format("http://nahlizenidokn.cuzk.cz/ZobrazObjekt.aspx?&typ=parcela&id={0}", cuzkId);
                 Process p = new Process();
                 p.StartInfo = new ProcessStartInfo(uri) { UseShellExecute = true };
+                if (Environment.OSVersion.Platform == PlatformID.Unix) // Mono's shell execute does not reach xdg-open
+                    p.StartInfo = new ProcessStartInfo("xdg-open", "\"" + uri + "\"") { UseShellExecute = false };
                 p.Start();
             }
         }

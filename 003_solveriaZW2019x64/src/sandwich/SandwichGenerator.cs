@@ -43,12 +43,12 @@ namespace acad_bimtools.Sandwich
             {
                 //nactu hodnoty
                 sandwich = XmlParser.DeserializeElement<acad_bimtools.Sandwich.Objects.Sandwich>(fileArgs.XmlFile);
+            }
 
-                //kontrola validity dat
-                if (sandwich == null)
-                {
-                    throw new Exception("\n" + LocalizationManager.GetString("ErrSandwichDataNotFound"));
-                }
+            //kontrola validity dat
+            if (sandwich == null)
+            {
+                throw new Exception("\n" + LocalizationManager.GetString("ErrSandwichDataNotFound"));
             }
 
             double TEXT_HEIGHT = sandwich.Scale * 2.0;

@@ -732,7 +732,7 @@ namespace acad_bimtools.Room
                             if (String.Equals(attr.Tag, "CISLO_MISTNOSTI"))
                             {
 
-                                if (attr.TextString.StartsWith(level))
+                                if (attr.TextString.StartsWith(level + "."))
                                 {
 
                                     var cleaned = System.Text.RegularExpressions.Regex.Replace(attr.TextString, "^" + level+@"\.", String.Empty);
@@ -802,7 +802,7 @@ namespace acad_bimtools.Room
                                 {
                                     using (AttributeReference attr = tr.GetObject(r, OpenMode.ForRead) as AttributeReference)
                                     {
-                                        if (string.Equals(attr.Tag, "CISLO_MISTNOSTI") && attr.TextString.StartsWith(level))
+                                        if (string.Equals(attr.Tag, "CISLO_MISTNOSTI") && attr.TextString.StartsWith(level + "."))
                                         {
                                             refs.Add(objectId, attr.TextString);
                                             break;
@@ -875,7 +875,6 @@ namespace acad_bimtools.Room
 
                     int offset = 0;
                     // set cells
-                    tb.InsertColumns(0, settings.Scale * 10, columns.Count + 3);
                     tb.Columns[0].Width = settings.Scale * 11;
                     tb.Columns[1].Width = settings.Scale * 11;
                     tb.Columns[2].Width = settings.Scale * 15;

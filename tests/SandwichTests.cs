@@ -9,8 +9,10 @@ using SandwichData = acad_bimtools.Sandwich.Objects.Sandwich;
 [Collection("zwcad")]
 public class SandwichTests
 {
+	public const string Config = "lang=cs\ncatalogue=<catalogue>\n";
+
 	// the Sandwiches module's files (7163747): three materials, the first without hatch
-	public static void Download(ZwcadHost zwcad, int sandwichType, string uValue)
+	internal static void Download(ZwcadHost zwcad, int sandwichType, string uValue)
 	{
 		string folder = zwcad.Module(7163747);
 		var sandwich = new SandwichData
@@ -32,7 +34,7 @@ public class SandwichTests
 	[Fact]
 	public void SandwichBecomesABlockPlacedAtThePointWithItsTags()
 	{
-		using (var zwcad = new ZwcadHost())
+		using (var zwcad = new ZwcadHost(Config))
 		{
 			Download(zwcad, 1, "0.25");
 
@@ -58,7 +60,7 @@ public class SandwichTests
 	[Fact]
 	public void HorizontalSandwichEscapeAndMissingXml()
 	{
-		using (var zwcad = new ZwcadHost())
+		using (var zwcad = new ZwcadHost(Config))
 		{
 			Download(zwcad, 0, null);
 

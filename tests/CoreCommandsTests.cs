@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using MelroBex;
 using Xunit;
 
@@ -48,10 +46,7 @@ public class CoreCommandsTests
 		{
 			File.WriteAllText(Path.Combine(zwcad.Module(7163747), "wall.xml"), "<Sandwich><Name>Wall</Name><Scale>1</Scale><TotalWidth>300</TotalWidth>" +
 				"<Materials><Material><Name>Brick</Name><Width>300</Width></Material></Materials></Sandwich>");
-			// Properties.Settings' user.config where Mono keeps it for the program (its folder named by the hash of the exe's URL)
-			string exe = "file://" + Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "stubs", "zwcad", "bin", "Debug", "zwcad.exe"));
-			string hash = string.Concat(SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes(exe)).Select(b => b.ToString("x2")));
-			string config = Path.Combine(zwcad.Folder, "data", "ZwcadHost", "zwcad.exe_Url_" + hash, "user.config");
+			string config = zwcad.UserConfig;
 			Directory.CreateDirectory(Path.GetDirectoryName(config));
 			File.WriteAllText(config, "<configuration><configSections><sectionGroup name=\"userSettings\" type=\"System.Configuration.UserSettingsGroup, System\">" +
 				"<section name=\"acad_bimtools.Properties.Settings\" type=\"System.Configuration.ClientSettingsSection, System\" /></sectionGroup></configSections>" +

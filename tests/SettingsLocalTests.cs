@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using System.Windows.Forms;
 using acad_bimtools.Setting;
 using Xunit;
@@ -60,12 +58,9 @@ public class SettingsLocalTests
 			Assert.Contains("<value>0.8</value>", File.ReadAllText(saved));
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
 
-			// the stand-in ZWCAD reads the same file where Mono keeps it for that program (folder named by the hash of the exe's URL)
-			string exe = "file://" + Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "stubs", "zwcad", "bin", "Debug", "zwcad.exe"));
-			string hash = string.Concat(SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes(exe)).Select(b => b.ToString("x2")));
-			string config = Path.Combine(zwcad.Folder, "data", "ZwcadHost", "zwcad.exe_Url_" + hash, "user.config");
-			Directory.CreateDirectory(Path.GetDirectoryName(config));
-			File.Copy(saved, config);
+			// the stand-in ZWCAD reads the same file
+			Directory.CreateDirectory(Path.GetDirectoryName(zwcad.UserConfig));
+			File.Copy(saved, zwcad.UserConfig);
 			SandwichTests.Download(zwcad, 1, "0.25");
 
 			string output = zwcad.Run("BTSANDWICHES\n0,0\nLIST\nQUIT\n");

@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using Xunit;
 
 // Runs the stand-in ZWCAD program (stubs/zwcad, built with the solution) with the plug-in, typed as a user does.
@@ -34,10 +37,15 @@ public class ZwcadHost : IDisposable
 		return path;
 	}
 
+	private static readonly string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "stubs", "zwcad", "bin", "Debug", "zwcad.exe"));
+
+	// the program's Properties.Settings file, where Mono keeps it (its folder named by the hash of the exe's URL)
+	public string UserConfig => Path.Combine(Folder, "data", "ZwcadHost", "zwcad.exe_Url_" +
+		string.Concat(SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes("file://" + exe)).Select(b => b.ToString("x2"))), "user.config");
+
 	// path: a folder put first on the program's PATH
 	public string Run(string input, string path = null)
 	{
-		string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "stubs", "zwcad", "bin", "Debug", "zwcad.exe"));
 		var start = new ProcessStartInfo("mono", "\"" + exe + "\"")
 		{
 			UseShellExecute = false,

@@ -2,7 +2,6 @@
 // the application with its documents, system variables and dialogs. The host program
 // (stubs/zwcad) creates the documents and sets ZcadApplication, MenuGroups and the system variables.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using ZwSoft.ZwCAD.DatabaseServices;
@@ -48,14 +47,13 @@ namespace ZwSoft.ZwCAD.ApplicationServices
 		public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand) => Editor.Send(command);
 	}
 
-	public sealed class DocumentCollection : IEnumerable
+	public sealed class DocumentCollection
 	{
 		readonly List<Document> documents = new List<Document>();
 		Document active;
 
 		internal DocumentCollection() { }
 
-		public int Count => documents.Count;
 		public event DocumentCollectionEventHandler DocumentActivated;
 
 		/// <summary>Setting it activates the document (and raises DocumentActivated).</summary>
@@ -88,8 +86,6 @@ namespace ZwSoft.ZwCAD.ApplicationServices
 			MdiActiveDocument = doc;
 			return doc;
 		}
-
-		public IEnumerator GetEnumerator() => documents.GetEnumerator();
 	}
 
 	public sealed class Window
@@ -116,9 +112,7 @@ namespace ZwSoft.ZwCAD.ApplicationServices
 
 		public static void SetSystemVariable(string name, object value) => systemVariables[name] = value;
 
-		public static DialogResult ShowModalDialog(Form formToShow) => formToShow.ShowDialog();
 		public static DialogResult ShowModalDialog(IntPtr owner, Form formToShow) => formToShow.ShowDialog();
-		public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow) => formToShow.ShowDialog(owner);
 
 		/// <summary>The alert goes to the command line: this program has no message boxes of its own.</summary>
 		public static void ShowAlertDialog(string message) => Console.WriteLine("\n" + message);

@@ -53,7 +53,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 		public static ObjectId Null => default(ObjectId);
 		public IntPtr OldIdPtr => new IntPtr(ptr);
 		public bool IsNull => ptr == 0;
-		public bool IsValid => Target != null;
 		public bool IsErased => Target?.IsErased ?? false;
 		public Database Database => Target?.Database;
 		public Handle Handle => Target?.Handle ?? new Handle(0);
@@ -128,7 +127,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 		internal TransactionManager(Database db) { this.db = db; }
 
 		public Transaction TopTransaction => stack.Count > 0 ? stack[stack.Count - 1] : null;
-		public int NumberOfActiveTransactions => stack.Count;
 
 		public Transaction StartTransaction()
 		{

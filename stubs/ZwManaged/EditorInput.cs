@@ -14,16 +14,14 @@ using ZwSoft.ZwCAD.GraphicsInterface;
 
 namespace ZwSoft.ZwCAD.EditorInput
 {
-	public enum PromptStatus { None = 5000, Modeless = 5027, Other = 5028, OK = 5100, Keyword = -5005, Cancel = -5002, Error = -5001 }
+	public enum PromptStatus { None = 5000, OK = 5100, Cancel = -5002, Error = -5001 }
 
 	public enum SamplerStatus { OK = 0, NoChange = 1, Cancel = 2 }
 
 	[Flags]
 	public enum UserInputControls
 	{
-		Default = 0, NullResponseAccepted = 1, DoNotEchoCancelForCtrlC = 2, DoNotUpdateLastPoint = 4, NoDwgLimitsChecking = 8,
-		NoZeroResponseAccepted = 16, NoNegativeResponseAccepted = 32, Accept3dCoordinates = 128, AcceptMouseUpAsPoint = 256,
-		AnyBlankTerminatesInput = 512, InitialBlankTerminatesInput = 1024, AcceptOtherInputString = 2048
+		NullResponseAccepted = 1, NoZeroResponseAccepted = 16, Accept3dCoordinates = 128
 	}
 
 	public abstract class PromptOptions
@@ -38,14 +36,6 @@ namespace ZwSoft.ZwCAD.EditorInput
 		public bool AllowSpaces { get; set; }
 		public bool UseDefaultValue { get; set; }
 		public string DefaultValue { get; set; } = "";
-	}
-
-	public class PromptPointOptions : PromptOptions
-	{
-		public PromptPointOptions(string message) : base(message) { }
-		public bool AllowNone { get; set; }
-		public Point3d BasePoint { get; set; }
-		public bool UseBasePoint { get; set; }
 	}
 
 	public class PromptEntityOptions : PromptOptions
@@ -76,7 +66,6 @@ namespace ZwSoft.ZwCAD.EditorInput
 	{
 		internal PromptEntityResult(PromptStatus status, ObjectId id) : base(status, "") { ObjectId = id; }
 		public ObjectId ObjectId { get; }
-		public Point3d PickedPoint { get; }
 	}
 
 	public abstract class JigPromptOptions
@@ -90,7 +79,6 @@ namespace ZwSoft.ZwCAD.EditorInput
 		public JigPromptPointOptions() { }
 		public JigPromptPointOptions(string message) { Message = message; }
 		public Point3d BasePoint { get; set; }
-		public bool UseBasePoint { get; set; }
 	}
 
 	/// <summary>What a jig's Sampler asks for: read from the command line like any prompt.</summary>
@@ -177,7 +165,6 @@ namespace ZwSoft.ZwCAD.EditorInput
 		}
 
 		public void WriteMessage(string message) => Console.Write(message);
-		public void WriteMessage(string message, params object[] parameter) => Console.Write(message, parameter);
 
 		public PromptResult GetString(string message) => GetString(new PromptStringOptions(message));
 
@@ -195,7 +182,6 @@ namespace ZwSoft.ZwCAD.EditorInput
 		}
 
 		public PromptPointResult GetPoint(string message) => ReadPoint(message);
-		public PromptPointResult GetPoint(PromptPointOptions options) => ReadPoint(options.Message);
 
 		internal PromptPointResult ReadPoint(string message)
 		{

@@ -16,19 +16,19 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 	public enum AttachmentPoint
 	{
 		TopLeft = 1, TopCenter = 2, TopRight = 3, MiddleLeft = 4, MiddleCenter = 5, MiddleRight = 6,
-		BottomLeft = 7, BottomCenter = 8, BottomRight = 9, BaseLeft = 10, BaseCenter = 11, BaseRight = 12
+		BaseLeft = 10, BaseCenter = 11, BaseRight = 12
 	}
 
-	public enum HatchPatternType { UserDefined = 0, PreDefined = 1, CustomDefined = 2 }
+	public enum HatchPatternType { PreDefined = 1, CustomDefined = 2 }
 
 	[Flags]
-	public enum HatchLoopTypes { Default = 0, External = 1, Polyline = 2, Derived = 4, Textbox = 8, Outermost = 16 }
+	public enum HatchLoopTypes { Default = 0 }
 
-	public enum CellAlignment { TopLeft = 1, TopCenter = 2, TopRight = 3, MiddleLeft = 4, MiddleCenter = 5, MiddleRight = 6, BottomLeft = 7, BottomCenter = 8, BottomRight = 9 }
+	public enum CellAlignment { TopLeft = 1, MiddleLeft = 4, MiddleCenter = 5 }
 
-	public enum UpdateDirection { SourceToData = 1, DataToSource = 2 }
+	public enum UpdateDirection { SourceToData = 1 }
 
-	public enum UpdateOption { None = 0, ForceFullSourceUpdate = 0x10000 }
+	public enum UpdateOption { ForceFullSourceUpdate = 0x10000 }
 
 	[Serializable]
 	public struct Extents3d
@@ -210,10 +210,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 		public void AddVertexAt(int index, Point2d pt, double bulge, double startWidth, double endWidth) =>
 			vertices.Insert(index, new PolyVertex { Point = pt, Bulge = bulge, StartWidth = startWidth, EndWidth = endWidth });
 
-		public void RemoveVertexAt(int index) => vertices.RemoveAt(index);
 		public Point2d GetPoint2dAt(int index) => vertices[index].Point;
-		public Point3d GetPoint3dAt(int index) => new Point3d(vertices[index].Point.X, vertices[index].Point.Y, Elevation);
-		public void SetPointAt(int index, Point2d pt) { var v = vertices[index]; v.Point = pt; vertices[index] = v; }
 		public double GetBulgeAt(int index) => vertices[index].Bulge;
 		public void SetBulgeAt(int index, double bulge) { var v = vertices[index]; v.Bulge = bulge; vertices[index] = v; }
 
@@ -272,7 +269,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 		public AttachmentPoint Justify { get; set; } = AttachmentPoint.BaseLeft;
 		public bool IsDefaultAlignment => Justify == AttachmentPoint.BaseLeft;
 		public ObjectId TextStyleId { get; set; }
-		public string TextStyleName => (TextStyleId.Target as TextStyleTableRecord)?.Name ?? "";
 
 		public override void SetDatabaseDefaults(Database database)
 		{
@@ -517,7 +513,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 		public string PatternName { get; private set; } = "SOLID";
 		public HatchPatternType PatternType { get; private set; } = HatchPatternType.PreDefined;
 		public double PatternScale { get; set; } = 1;
-		public double PatternAngle { get; set; }
 		public bool Associative { get; set; }
 		public Vector3d Normal { get; set; } = Vector3d.ZAxis;
 		public double Elevation { get; set; }
@@ -702,12 +697,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 				foreach (var r in cells)
 					r.Insert(col, new CellData());
 			}
-		}
-
-		public void DeleteRows(int row, int rows)
-		{
-			rowHeights.RemoveRange(row, rows);
-			cells.RemoveRange(row, rows);
 		}
 
 		/// <summary>The table has no data link, so there is nothing to update.</summary>

@@ -16,32 +16,25 @@ using Exception = ZwSoft.ZwCAD.Runtime.Exception;
 
 namespace ZwSoft.ZwCAD.DatabaseServices
 {
-	public enum OpenMode { ForRead = 0, ForWrite = 1, ForNotify = 2 }
+	public enum OpenMode { ForRead = 0, ForWrite = 1 }
 
-	public enum DwgVersion { Current = 33, Newest = 33 }
+	public enum DwgVersion { Current = 33 }
 
-	public enum DuplicateRecordCloning { NotApplicable = 0, Ignore = 1, Replace = 2, XrefMangleName = 3, MangleName = 4 }
+	public enum DuplicateRecordCloning { Ignore = 1, Replace = 2 }
 
 	public enum DxfCode
 	{
-		Text = 1, AttributeTag = 2, Int16 = 70, Int32 = 90, Real = 40, Handle = 5,
-		ExtendedDataAsciiString = 1000, ExtendedDataRegAppName = 1001, ExtendedDataControlString = 1002,
-		ExtendedDataLayerName = 1003, ExtendedDataHandle = 1005, ExtendedDataXCoordinate = 1010,
-		ExtendedDataReal = 1040, ExtendedDataInteger16 = 1070, ExtendedDataInteger32 = 1071
+		Text = 1, ExtendedDataAsciiString = 1000, ExtendedDataRegAppName = 1001
 	}
 
 	public enum LineWeight
 	{
-		ByLineWeightDefault = -3, ByBlock = -2, ByLayer = -1, LineWeight000 = 0, LineWeight005 = 5, LineWeight009 = 9,
-		LineWeight013 = 13, LineWeight015 = 15, LineWeight018 = 18, LineWeight020 = 20, LineWeight025 = 25,
-		LineWeight030 = 30, LineWeight035 = 35, LineWeight040 = 40, LineWeight050 = 50, LineWeight053 = 53,
-		LineWeight060 = 60, LineWeight070 = 70, LineWeight080 = 80, LineWeight090 = 90, LineWeight100 = 100,
-		LineWeight106 = 106, LineWeight120 = 120, LineWeight140 = 140, LineWeight158 = 158, LineWeight200 = 200, LineWeight211 = 211
+		ByLineWeightDefault = -3, LineWeight015 = 15, LineWeight018 = 18, LineWeight025 = 25
 	}
 
-	public enum UnitsValue { Undefined = 0, Inches = 1, Feet = 2, Millimeters = 4, Centimeters = 5, Meters = 6 }
+	public enum UnitsValue { Undefined = 0 }
 
-	public enum AnnotativeStates { NotApplicable = 0, False = 1, True = 2 }
+	public enum AnnotativeStates { NotApplicable = 0, False = 1 }
 
 	[Serializable]
 	public struct TypedValue
@@ -94,7 +87,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 		public ObjectId OwnerId => ownerId;
 		public bool IsWriteEnabled => db == null || writeEnabled;
 		public bool IsErased => erased;
-		public bool IsNewObject => db == null;
 		public ObjectId ExtensionDictionary => extDict;
 
 		/// <summary>Records the object as opened for write in the running transaction (before it changes).</summary>
@@ -290,8 +282,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 		public LineWeight LineWeight { get; set; } = LineWeight.ByLineWeightDefault;
 		public bool IsHidden { get; set; }
 		public bool IsOff { get; set; }
-		public bool IsFrozen { get; set; }
-		public bool IsLocked { get; set; }
 	}
 
 	[Serializable]
@@ -364,11 +354,8 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 		public Field(string fieldCode) { code = fieldCode; }
 
 		public string GetFieldCode() => code;
-		public void SetFieldCode(string fieldCode) => code = fieldCode;
 		public void Evaluate() => value = EvaluateText(code);
 		public override string ToString() => value ?? EvaluateText(code);
-
-		internal static bool HasCodes(string text) => text != null && Code.IsMatch(text);
 
 		/// <summary>The text with each field code replaced by the property it shows ("####" when the object is gone).</summary>
 		internal static string EvaluateText(string text)

@@ -21,20 +21,16 @@ namespace ZwSoft.ZwCAD.Runtime
 	}
 
 	[Flags]
-	public enum CommandFlags { Modal = 0, Transparent = 1, UsePickSet = 2, Redraw = 4, NoPaperSpace = 64, NoTileMode = 32, Undefined = 128, Session = 0x200000 }
+	public enum CommandFlags { Modal = 0, Session = 0x200000 }
 
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
 	public sealed class CommandMethodAttribute : Attribute
 	{
-		public CommandMethodAttribute(string globalName) : this(null, globalName, CommandFlags.Modal) { }
-		public CommandMethodAttribute(string globalName, CommandFlags flags) : this(null, globalName, flags) { }
-		public CommandMethodAttribute(string groupName, string globalName, CommandFlags flags) { GroupName = groupName; GlobalName = globalName; Flags = flags; }
-		public string GroupName { get; }
+		public CommandMethodAttribute(string globalName, CommandFlags flags) { GlobalName = globalName; }
 		public string GlobalName { get; }
-		public CommandFlags Flags { get; }
 	}
 
-	public enum ErrorStatus { OK = 0, NotApplicable = 3, InvalidInput = 5, InvalidExtents = 21, KeyNotFound = 37, DuplicateKey = 38, UnknownHandle = 59, NullObjectId = 62, NotOpenForWrite = 68, WasErased = 84, NotInDatabase = 98, FileNotFound = 111, BadDwgHeader = 112 }
+	public enum ErrorStatus { NotApplicable = 3, InvalidInput = 5, InvalidExtents = 21, KeyNotFound = 37, DuplicateKey = 38, UnknownHandle = 59, NullObjectId = 62, WasErased = 84, NotInDatabase = 98, FileNotFound = 111, BadDwgHeader = 112 }
 
 	[Serializable]
 	public class Exception : System.Exception
@@ -47,7 +43,7 @@ namespace ZwSoft.ZwCAD.Runtime
 
 namespace ZwSoft.ZwCAD.Colors
 {
-	public enum ColorMethod { ByLayer = 192, ByBlock = 193, ByColor = 194, ByAci = 195, ByPen = 196, Foreground = 197, None = 200 }
+	public enum ColorMethod { ByLayer = 192, ByBlock = 193, ByColor = 194, ByAci = 195 }
 
 	[Serializable]
 	public sealed class Color

@@ -67,9 +67,6 @@ namespace ZwcadHost
 
 		public MenuGroupsObject() { groups.Add(new MenuGroupObject(this, "ZWCAD")); }
 
-		public object Item(object Index) => ComObject.Wrap(
-			Index is string name ? groups.First(g => string.Equals(g.Name, name, StringComparison.OrdinalIgnoreCase)) : groups[Convert.ToInt32(Index)]);
-
 		public IEnumerator GetEnumerator() => groups.Select(ComObject.Wrap).ToList().GetEnumerator();
 
 		public object Load(string MenuFileName, object BaseMenu = null)

@@ -1,6 +1,6 @@
 namespace MelroBex.Handlers
 {
-	public abstract class AddonHandlerBase
-	{
-	}
+    public abstract class AddonHandlerBase
+    {
+    }
 }

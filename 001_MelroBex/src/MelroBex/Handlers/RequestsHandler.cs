@@ -1,6 +1,6 @@
 namespace MelroBex.Handlers
 {
-	public abstract class RequestsHandler
-	{
-	}
+    public abstract class RequestsHandler
+    {
+    }
 }

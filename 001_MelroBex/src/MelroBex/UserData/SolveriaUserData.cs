@@ -2,13 +2,13 @@ using System;
 
 namespace MelroBex.UserData
 {
-	public class SolveriaUserData
-	{
-		private readonly IntPtr m_hdl;
+    public class SolveriaUserData
+    {
+        private readonly IntPtr m_hdl;
 
-		public SolveriaUserData(IntPtr aUserData)
-		{
-			m_hdl = aUserData;
-		}
-	}
+        public SolveriaUserData(IntPtr aUserData)
+        {
+            m_hdl = aUserData;
+        }
+    }
 }

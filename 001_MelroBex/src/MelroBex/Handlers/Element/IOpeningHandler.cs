@@ -3,11 +3,11 @@ using MelroBex.Handlers.Element.Definitions;
 
 namespace MelroBex.Handlers.Element
 {
-	public interface IOpeningHandler : IElementHandlerBase
-	{
-		IEnumerable<string> ListOpenings();
-		void DeleteOpenings(ConstStringVector aIds);
-		void GetOpeningInfo(DetailsType aDetails, ref TOpeningInfo aInfo);
-		string SetOpeningInfo(DetailsType aDetails, TOpeningInfo aInfo);
-	}
+    public interface IOpeningHandler : IElementHandlerBase
+    {
+        IEnumerable<string> ListOpenings();
+        void DeleteOpenings(ConstStringVector aIds);
+        void GetOpeningInfo(DetailsType aDetails, ref TOpeningInfo aInfo);
+        string SetOpeningInfo(DetailsType aDetails, TOpeningInfo aInfo);
+    }
 }

@@ -3,29 +3,23 @@ using MelroBex.Handlers.Element.Definitions;
 
 namespace MelroBex.Handlers.Element
 {
-	public abstract class TElementInfo
-	{
-		public TElementInfoHeader Header;
+    public abstract class TElementInfo
+    {
+        protected readonly IntPtr intPtr;
+        protected readonly DetailsType details;
 
-		protected readonly IntPtr intPtr;
-		protected readonly DetailsType details;
+        internal TElementInfo(IntPtr intPtr, DetailsType details)
+        {
+            this.intPtr = intPtr;
+            this.details = details;
+        }
 
-		internal TElementInfo(IntPtr intPtr, DetailsType details)
-		{
-			this.intPtr = intPtr;
-			this.details = details;
-			if (details.HasFlag(DetailsType.Header))
-				NativeIterface.ElementInfo_GetHeader(intPtr, out Header);
-		}
+        internal virtual void Store()
+        {
+        }
 
-		internal virtual void Store()
-		{
-			if (details.HasFlag(DetailsType.Header))
-				NativeIterface.ElementInfo_SetHeader(intPtr, Header);
-		}
+        public abstract TElementPlacement? ElementPlacement { get; }
 
-		public abstract TElementPlacement? ElementPlacement { get; }
-
-		public abstract TCompositeQuantities? CompositeQuantities { get; }
-	}
+        public abstract TCompositeQuantities? CompositeQuantities { get; }
+    }
 }

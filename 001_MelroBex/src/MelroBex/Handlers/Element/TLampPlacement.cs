@@ -2,15 +2,12 @@ using MelroBex.Handlers.Element.Definitions;
 
 namespace MelroBex.Handlers.Element
 {
-	public struct TLampPlacement
-	{
-		public TElementPlacement ElementPlacement;
-	}
+    public struct TLampPlacement
+    {
+        public TElementPlacement ElementPlacement;
+    }
 
-	public struct TColorStruct
-	{
-		public double Red;
-		public double Green;
-		public double Blue;
-	}
+    public struct TColorStruct
+    {
+    }
 }

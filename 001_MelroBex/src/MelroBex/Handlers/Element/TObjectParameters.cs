@@ -2,8 +2,8 @@ using System;
 
 namespace MelroBex.Handlers.Element
 {
-	public struct TObjectParameters
-	{
-		private readonly IntPtr intPtrParameters;
-	}
+    public struct TObjectParameters
+    {
+        private readonly IntPtr intPtrParameters;
+    }
 }

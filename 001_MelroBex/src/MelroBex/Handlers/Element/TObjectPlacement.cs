@@ -2,15 +2,13 @@ using MelroBex.Handlers.Element.Definitions;
 
 namespace MelroBex.Handlers.Element
 {
-	public struct TObjectPlacement
-	{
-		public TElementPlacement ElementPlacement;
-	}
+    public struct TObjectPlacement
+    {
+        public TElementPlacement ElementPlacement;
+    }
 
-	public struct TObjectQuantities
-	{
-		public double Surface;
-		public double Volume;
-		public TCompositeQuantities CompositeQuantities;
-	}
+    public struct TObjectQuantities
+    {
+        public TCompositeQuantities CompositeQuantities;
+    }
 }

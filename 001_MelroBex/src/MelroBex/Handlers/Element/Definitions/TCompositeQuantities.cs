@@ -2,12 +2,8 @@ using System;
 
 namespace MelroBex.Handlers.Element.Definitions
 {
-	public struct TCompositeQuantities
-	{
-		private readonly IntPtr intPtrLayers;
-		public void AddLayer(TLayerQuantity layer)
-		{
-			NativeIterface.CompositeQuantities_AddLayer(intPtrLayers, layer);
-		}
-	}
+    public struct TCompositeQuantities
+    {
+        private readonly IntPtr intPtrLayers;
+    }
 }

@@ -581,7 +581,7 @@ static void print_status_json(StatusHandler_DoGetJson aGetter, const char *aWhat
 	bstr_free(value);
 }
 
-static void settings_module(Addon *aAddon, const char *aCatalogue)
+static void settings_module(Addon *aAddon, const char *aFolder)
 {
 	Completable *read = completable_new();
 	if (gSyncFromSystem)
@@ -592,8 +592,7 @@ static void settings_module(Addon *aAddon, const char *aCatalogue)
 		say("project settings: no answer");
 	completable_delete(read);
 
-	char *folder = aCatalogue ? path_join(aCatalogue, "7456784") : NULL;
-	char *file = folder ? path_join(folder, "project_settings.json") : NULL;
+	char *file = aFolder ? path_join(aFolder, "project_settings.json") : NULL;
 	char *json = file ? read_file(file) : NULL;
 	if (json && gSaveToSystem) {
 		Completable *save = completable_new();
@@ -610,7 +609,6 @@ static void settings_module(Addon *aAddon, const char *aCatalogue)
 	}
 	free(json);
 	free(file);
-	free(folder);
 }
 
 static void download_module(Addon *aAddon, int aId, const char *aFolder)
@@ -690,7 +688,7 @@ EXPORT void AddonBase_ExecuteAddonCommand(Addon *aAddon, int aCommandID)
 	sprintf(number, "%d", aCommandID);
 	char *folder = catalogue ? path_join(catalogue, number) : NULL;
 	if (aCommandID == KSettings)
-		settings_module(aAddon, catalogue);
+		settings_module(aAddon, folder);
 	else if (folder && is_dir(folder))
 		download_module(aAddon, aCommandID, folder);
 	else

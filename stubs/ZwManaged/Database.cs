@@ -356,7 +356,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
 		public void SaveAs(string fileName, DwgVersion version)
 		{
-			h.Objects = objects.Values.Where(o => !o.IsErased).OrderBy(o => o.handle).ToList();
+			h.Objects = Objects.OrderBy(o => o.handle).ToList();
 			using (var fs = File.Create(fileName))
 			{
 				var tag = Encoding.ASCII.GetBytes(FileTag + "\n");

@@ -183,12 +183,13 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
 		internal static List<PolyVertex> Transform(List<PolyVertex> v, Matrix3d m, double elevation, out double newElevation)
 		{
-			bool mirror = Vector3d.XAxis.TransformBy(m).X * Vector3d.YAxis.TransformBy(m).Y - Vector3d.XAxis.TransformBy(m).Y * Vector3d.YAxis.TransformBy(m).X < 0;
+			Vector3d xAxis = Vector3d.XAxis.TransformBy(m), yAxis = Vector3d.YAxis.TransformBy(m);
+			bool mirror = xAxis.X * yAxis.Y - xAxis.Y * yAxis.X < 0;
+			double s = m.GetScale();
 			newElevation = new Point3d(0, 0, elevation).TransformBy(m).Z;
 			return v.Select(x =>
 			{
 				var p = new Point3d(x.Point.X, x.Point.Y, elevation).TransformBy(m);
-				double s = m.GetScale();
 				return new PolyVertex { Point = new Point2d(p.X, p.Y), Bulge = mirror ? -x.Bulge : x.Bulge, StartWidth = x.StartWidth * s, EndWidth = x.EndWidth * s };
 			}).ToList();
 		}

@@ -30,7 +30,7 @@ namespace ZwSoft.ZwCAD.Geometry
 		public static Vector3d ZAxis => new Vector3d(0, 0, 1);
 		public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
 		public Vector3d GetNormal() { double l = Length; return new Vector3d(X / l, Y / l, Z / l); }
-		public Vector3d TransformBy(Matrix3d m) => m.Apply(X, Y, Z, 0).AsVector();
+		public Vector3d TransformBy(Matrix3d m) => m.Apply(X, Y, Z, 0).GetAsVector();
 		public static Vector3d operator *(Vector3d v, double f) => new Vector3d(v.X * f, v.Y * f, v.Z * f);
 		public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 		public static Vector3d operator -(Vector3d v) => new Vector3d(-v.X, -v.Y, -v.Z);
@@ -45,7 +45,6 @@ namespace ZwSoft.ZwCAD.Geometry
 		public static Point3d Origin => new Point3d(0, 0, 0);
 		public Point3d TransformBy(Matrix3d m) => m.Apply(X, Y, Z, 1);
 		public Vector3d GetAsVector() => new Vector3d(X, Y, Z);
-		public Vector3d AsVector() => new Vector3d(X, Y, Z);
 		public double DistanceTo(Point3d p) => (p - this).Length;
 		public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
 		public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
@@ -84,7 +83,7 @@ namespace ZwSoft.ZwCAD.Geometry
 
 		public Matrix3d(double[] data) { m = (double[])data.Clone(); }
 
-		double[] M => m ?? (m = new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 });
+		double[] M => m ?? (m = Identity.M);
 
 		public double this[int row, int column] => M[row * 4 + column];
 

@@ -44,6 +44,7 @@ public class CadastreTests
 			Assert.Contains("block \"BT_symbol_2001\"  at X=1002 Y=2002.5 Z=0  scale 1,1,1  rotation 0.7854", output);
 			Assert.Contains("Block \"BT_symbol_2001\":\n  CIRCLE  Layer: \"BT_text_parcel\"", output);
 			Assert.Contains("MissingSymbol:BT_symbol_2002", output);
+			Assert.Contains("MissingSymbol:BT_symbol_arrow", output);
 			// points.svg has no transform file
 			Assert.Contains("LINE  Layer: \"BT_body\"  Handle = 21\n      from X=1 Y=2 Z=0  to X=3 Y=4 Z=0", output);
 			Assert.Empty(Directory.GetFiles(Path.Combine(zwcad.Folder, "config", "SolveRia Tools", "Files"), "*.svg"));
@@ -70,6 +71,11 @@ public class CadastreTests
 		Assert.False(path.Closed);
 		Assert.Equal(new[] { "10,20", "15,20", "15,25", "5,25" }, segments.Select(s => s.Coords.X + "," + s.Coords.Y));
 		Assert.Equal(-1, segments[3].ArcParams.Bulge, 6);
+
+		// the large arc of a 5 radius over a chord of 5 (300°), and a radius too small for its chord taken as a half circle
+		segments = new SvgPath { Coords = "M 0 0 A 5 5 0 1 1 5 0 A 1 1 0 0 0 15 0" }.GetSegments().ToList();
+		Assert.Equal(Math.Tan(5 * Math.PI / 12), segments[1].ArcParams.Bulge, 6);
+		Assert.Equal(-1, segments[2].ArcParams.Bulge, 6);
 
 		var subPaths = new SvgPath { Id = "7", Coords = "M 0 0 L 1 1 M 5 5 L 6 6 Z" }.GetSubPaths().ToList();
 		Assert.Equal(new[] { "M 0 0 L 1 1", "M 5 5 L 6 6 Z" }, subPaths.Select(p => p.Coords));

@@ -84,7 +84,7 @@ public class CoreCommandsTests
 	}
 
 	[Fact]
-	public void ProgressWindowKeepsOneFormUntilTheValueRuns()
+	public void ProgressWindowKeepsOneFormAndClampsItsValue()
 	{
 		var window = (ProgressWindow)Activator.CreateInstance(Type.GetType("TalriTor.Addon.ProgressWindow, acad_bimtools"), true);
 		var form = window.GetType().GetProperty("ProgressForm");
@@ -98,6 +98,10 @@ public class CoreCommandsTests
 		Assert.Equal("Sandwiches", (string)first.Text);
 		Assert.Same(first, form.GetValue(window));
 		window.HandleCommand(new ProgressWindowInfo { iValue = 0.5, iMaxValue = 1 }, ProgressWindow.KCommandSetValue);
+		Assert.Same(first, form.GetValue(window));
+		window.HandleCommand(new ProgressWindowInfo { iValue = 1.5, iMaxValue = 1 }, ProgressWindow.KCommandSetValue);
+		Assert.Equal(100, ((System.Windows.Forms.Control)first).Controls.OfType<System.Windows.Forms.ProgressBar>().Single().Value);
+		window.HandleCommand(new ProgressWindowInfo(), ProgressWindow.KCommandHide);
 		Assert.Null(form.GetValue(window));
 	}
 }

@@ -48,13 +48,15 @@ public class RoomTests
 		using (var zwcad = new ZwcadHost())
 		{
 			string output = zwcad.Run("BTTABROOM\n1\n" + Kitchen + "PLINE\n5000,0\n7000,0\n7000,2000\n5000,2000\nC\nPLINE\n0,9000\n100,9000\n\n" +
-				"BTROOMTAG\nE\n\n11\n2000,1500\nBTROOMTAG\nF\n\n1\n6000,1000\nBTROOMTAG\n10\nBTTABROOM\n3\nLIST\nQUIT\n");
+				"BTROOMTAG\nE\n\n11\n2000,1500\nBTROOMTAG\nF\n\n1\n6000,1000\nBTROOMTAG\n10\nBTTABROOM\n3\nBTROOMTAG\nE\n\n11\n2500,1500\nLIST\nQUIT\n");
 
 			Assert.Contains("RoomLabelNotFound", output);
 			Assert.Contains("CISLO_MISTNOSTI = \"11.01\"", output);
 			Assert.Contains("CISLO_MISTNOSTI = \"1.01\"", output);
 			Assert.Contains("ErrRoomTagCurveNotClosed", output);
 			Assert.Contains("RoomLabelLevelNotFound", output);
+			// a polyline tagged again takes the new tag
+			Assert.Contains("CISLO_MISTNOSTI = \"11.02\"", output);
 		}
 	}
 }

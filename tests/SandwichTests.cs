@@ -50,6 +50,8 @@ public class SandwichTests
 			Assert.Contains("pattern BT_BRICK (CustomDefined)  scale 50  associative  1 loop(s)  area 1000000\n      loop 1: X=30 Y=0", output);
 			Assert.Equal(4, output.Split(new[] { "HATCH  Layer: \"BT_HatchLayer\"" }, 0).Length - 1);
 			Assert.Contains("MTEXT  Layer: \"BT_SandwichTagLayer\"  Handle = 25\n      contents \"Plaster\"", output);
+			// the widths end where the longest name's room ends: 10 letters of 1.8 at scale 50 after the names' start
+			Assert.Contains("contents \"15 mm\"\n      location X=1950 Y=800", output);
 			Assert.Contains("Text style \"BT_50\":  font \"Tahoma\"  height 100  width factor 1", output);
 			// the patterns went into the hatch folder, the downloaded XML is gone
 			Assert.True(File.Exists(Path.Combine(zwcad.Folder, "config", "ZWSoft", "ZWCAD", "2023", "en-US", "Support", "BT_BRICK.pat")));

@@ -257,6 +257,7 @@ namespace MelroBex
 							["stack_trace"] = e.InnerException != null ? e.InnerException.StackTrace : e.StackTrace,
 							["error"] = e.HResult
 						}.ToString(Formatting.None);
+						return e.HResult != 0 ? e.HResult : -5;
 					}
 					return 0;
 				};

@@ -70,6 +70,10 @@ namespace TalriTor.Addon
                     
 
                 }
+                else
+                {
+                    ((IntCompletedCallback)callback).Completed(-1);
+                }
                 });
             }
             catch (Exception ex)
@@ -106,6 +110,10 @@ namespace TalriTor.Addon
                     }
 
                     callback.Completed(0);
+                }
+                else
+                {
+                    callback.Completed(-1);
                 }
 
            

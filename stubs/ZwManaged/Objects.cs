@@ -34,7 +34,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
 	public enum UnitsValue { Undefined = 0 }
 
-	public enum AnnotativeStates { NotApplicable = 0, False = 1 }
+	public enum AnnotativeStates { NotApplicable = 0, False = 1, True = 2 }
 
 	[Serializable]
 	public struct TypedValue

@@ -30,9 +30,9 @@ namespace acad_bimtools.PluginUpdater
 
             FileInfo fi = new FileInfo(Settings.Instance.UpdaterApp);
             if (fi.Extension == ".zip")
-                p.StartInfo.Arguments = string.Format("\"{0}\" {1} {2}", zipFile, "ACAD", App.lang, GetPluginsDir());
+                p.StartInfo.Arguments = string.Format("\"{0}\" {1} {2} \"{3}\"", zipFile, "ACAD", App.lang, GetPluginsDir());
             else if (fi.Extension == ".exe")
-                p.StartInfo.Arguments = string.Format("\"{0}\" {1}", zipFile, "ZWCAD", App.lang);
+                p.StartInfo.Arguments = string.Format("\"{0}\" {1} {2}", zipFile, "ZWCAD", App.lang);
             else
                 throw new FileFormatException(LocalizationManager.GetString("STR_PROBLEM_WHILE_UPDATE", '\n') + " (2)");
             p.StartInfo.RedirectStandardOutput = true;

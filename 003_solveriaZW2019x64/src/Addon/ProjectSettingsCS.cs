@@ -57,6 +57,10 @@ namespace TalriTor.Addon
                             }
                         }
                     }
+                    else
+                    {
+                        callback.Completed(-1);
+                    }
                 });
 
             }
@@ -90,6 +94,10 @@ namespace TalriTor.Addon
                             }
                         }
                         callback.Completed(0);
+                    }
+                    else
+                    {
+                        callback.Completed(-1);
                     }
                 });
             }

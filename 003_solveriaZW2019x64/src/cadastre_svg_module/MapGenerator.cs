@@ -136,9 +136,12 @@ namespace acad_bimtools.Cadastre
                 {
                     PreprocessGroup(group, svgOrigin, multiply, targetDoc, ref elementCount, layerDefinitions, textStyleDefinitions, settings);
                 }
-                pf.SetMaximum(elementCount);
-                pf.Format =
+                if (pf != null)
+                {
+                    pf.SetMaximum(elementCount);
+                    pf.Format =
                          LocalizationManager.GetString("GenProgress", '\n');
+                }
                 using (Transaction tx = targetDoc.Database.TransactionManager.StartTransaction())
                 {
                     using (BlockTable bt = tx.GetObject(targetDoc.Database.BlockTableId, OpenMode.ForRead, false) as BlockTable)
@@ -197,7 +200,7 @@ namespace acad_bimtools.Cadastre
                     }
                 }
 
-                pf.Increment(1);
+                pf?.Increment(1);
             }
 
             foreach (acad_bimtools.Cadastre.Objects.Line line in group.Lines)
@@ -247,7 +250,7 @@ namespace acad_bimtools.Cadastre
                                 AddExtensionDict(tx, "parcel", objId, label.Id.ToString());
                             }
 
-                            pf.Increment(1);
+                            pf?.Increment(1);
                         }
                     }
                 }
@@ -325,7 +328,7 @@ namespace acad_bimtools.Cadastre
                     }
                 }
 
-                pf.Increment(1);
+                pf?.Increment(1);
             }
 
             // In symbols, instead of drawing them all again(path for every object), 
@@ -347,14 +350,14 @@ namespace acad_bimtools.Cadastre
                 }
                 else
                 {
-                    var id = int.Parse(use.GetSymbolId().Replace("BT_symbol_", ""));
+                    int.TryParse(use.GetSymbolId().Replace("BT_symbol_", ""), out var id);
                     if (id < 1001 || id > 1015)
                     {
                         targetDoc.Editor.WriteMessage($"\nMissingSymbol:{use.GetSymbolId()}");
                     }
                 }
 
-                pf.Increment(1);
+                pf?.Increment(1);
             }
         }
 
@@ -752,8 +755,8 @@ namespace acad_bimtools.Cadastre
             double sclX = grsc.X * brsc.X;
             double sclY = grsc.Y * brsc.Y;
             
-            // Get the current database
-            using (Database acCurDb = Application.DocumentManager.MdiActiveDocument.Database)
+            // Get the target drawing's database
+            Database acCurDb = targetDoc.Database;
             // Start a transaction
             using (Transaction acTrans = acCurDb.TransactionManager.StartTransaction())
             {

@@ -387,7 +387,7 @@ namespace acad_bimtools.Sandwich
                                 {                                   
                                     text.Contents = string.Format("{0} mm", materials[i].Width);
                                     text.Attachment = AttachmentPoint.MiddleRight;
-                                    text.Location = new Point3d(nejsirsi_text * SCALE003 + pos2 + TEXT_HEIGHT + TEXT_HEIGHT / 2, pos_y_skladby, 0);
+                                    text.Location = new Point3d(nejsirsi_text + pos2 + TEXT_HEIGHT + TEXT_HEIGHT / 2, pos_y_skladby, 0);
                                     text.TextStyleId = styleId;
                                     text.TextHeight = TEXT_HEIGHT;
                                     text.LayerId = tagLayerId;

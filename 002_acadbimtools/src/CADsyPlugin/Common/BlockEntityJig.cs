@@ -69,6 +69,8 @@ namespace acad_bimtools.Common
             opts.UserInputControls = UserInputControls.NoZeroResponseAccepted;
 
             PromptPointResult ppr = prompts.AcquirePoint(opts);
+            if (ppr.Status != PromptStatus.OK)
+                return SamplerStatus.Cancel;
 
             // Take into account the change of UCS during the jig
             Point3d curPoint = ppr.Value.TransformBy(ucs.Inverse());

@@ -28,7 +28,8 @@ namespace acad_bimtools.Cadastre.Objects
         {
             double radius = (this.Rx + this.Ry) / 2.0;
             double halfChord = Math.Sqrt(Math.Pow(end.X - start.X, 2) + Math.Pow(end.Y - start.Y, 2)) / 2.0;
-            double angle = 2 * Math.Asin(halfChord / radius);
+            double angle = 2 * Math.Asin(Math.Min(halfChord / radius, 1.0)); // radius too small: scaled up to a half circle
+            if (this.LargeArc) angle = 2 * Math.PI - angle;
             this.Bulge = Math.Tan(angle / 4.0);
             if (!this.Sweep)
             {

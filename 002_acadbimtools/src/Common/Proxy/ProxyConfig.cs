@@ -7,7 +7,7 @@ namespace acad_bimtools.Common.Proxy
     public class ProxyConfig
     {
         private const uint InternetOptionProxy = 38;
-        [DllImport("wininet.dll", CharSet = CharSet.Auto, SetLastError = true)]
+        [DllImport("wininet.dll", CharSet = CharSet.Ansi, SetLastError = true)]
         private static extern bool InternetQueryOption(IntPtr hInternet, uint dwOption, IntPtr lpBuffer, ref int lpdwBufferLength);
         public static InternetProxyInfo GetProxyInformation()
         {

@@ -54,10 +54,9 @@ namespace TalriTor.Addon
             {
                 newValue = 0;
             }
-            else if (newValue > 3)
+            else if (newValue > 100)
             {
-                Hide();
-                return true;
+                newValue = 100;
             }
 
             ProgressForm.SetValue(newValue, false);

@@ -67,6 +67,8 @@ namespace acad_bimtools.Room {
       opt.UserInputControls = UserInputControls.NoZeroResponseAccepted;
 
       PromptPointResult res = prompts.AcquirePoint(opt);
+      if (res.Status != PromptStatus.OK)
+        return SamplerStatus.Cancel;
       Point3d pt = res.Value.TransformBy(this.ucs.Inverse());
 
       if (pos == pt)

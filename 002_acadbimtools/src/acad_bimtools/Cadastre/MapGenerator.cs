@@ -148,8 +148,11 @@ namespace acad_bimtools.Cadastre
                         textStyleDefinitions, settings);
                 }
 
-                pf.SetMaximum(paginateCounter);
-                pf.Format = LocalizationManager.GetString("GenProgress", '\n');
+                if (pf != null)
+                {
+                    pf.SetMaximum(paginateCounter);
+                    pf.Format = LocalizationManager.GetString("GenProgress", '\n');
+                }
 
                 // generate doc
                 using (Transaction tx = targetDoc.Database.TransactionManager.StartTransaction())
@@ -225,7 +228,7 @@ namespace acad_bimtools.Cadastre
                         CreateAndAddPolyline(group, subpath, lineColor, svgOrigin, multiply, lid, modelSpace, tx, targetDoc, hasParcelText);
                     }
                 }
-                pf.Increment(1);
+                pf?.Increment(1);
             }
 
             // create lines
@@ -279,7 +282,7 @@ namespace acad_bimtools.Cadastre
                             {
                                 AddExtensionDict(tx, assocationName, dbTextId, label.Id.ToString());
                             }
-                            pf.Increment(1);
+                            pf?.Increment(1);
                         }
                     }
                 }
@@ -351,7 +354,7 @@ namespace acad_bimtools.Cadastre
                         }
                     }
                 }
-                pf.Increment(1);
+                pf?.Increment(1);
             }
 
             foreach (Use use in group.Uses)
@@ -369,13 +372,13 @@ namespace acad_bimtools.Cadastre
                 }
                 else
                 {
-                    var id = int.Parse(use.GetSymbolId().Replace("BT_symbol_", ""));
+                    int.TryParse(use.GetSymbolId().Replace("BT_symbol_", ""), out var id);
                     if (id <1001 || id > 1015)
                     {
                         targetDoc.Editor.WriteMessage($"\nMissingSymbol:{use.GetSymbolId()}");
                     }
                 }
-                pf.Increment(1);
+                pf?.Increment(1);
             }
         }
         private void PreprocessGroup(Group group, Point svgOrigin, double multiply, Document targetDoc,
@@ -777,8 +780,7 @@ namespace acad_bimtools.Cadastre
             double scaleX = groupScale.X * imgScale.X;
             double scaleY = groupScale.Y * imgScale.Y;
 
-            ZwSoft.ZwCAD.ApplicationServices.Document doc = Application.DocumentManager.MdiActiveDocument;
-            using (Database db = doc.Database)
+            Database db = targetDoc.Database;
             {
                 // Start a transaction
                 using (Transaction tr = db.TransactionManager.StartTransaction())

@@ -306,7 +306,7 @@ namespace acad_bimtools.Sandwich
                                 {
                                     values.Contents = $"{materials[i2].Width} mm";
                                     values.Attachment = AttachmentPoint.MiddleRight;
-                                    values.Location = new Point3d((max_width * unitScale) + tableX + textHeight + textHeight / 2, initial_offset, 0);
+                                    values.Location = new Point3d(max_width + tableX + textHeight + textHeight / 2, initial_offset, 0);
                                     values.TextStyleId = ts;
                                     values.TextHeight = textHeight;
                                     values.LayerId = textLayerId;

@@ -140,7 +140,7 @@ namespace acad_bimtools.Room
 
                     // Annotative?
                     #region "Annotative"
-                    if (blockRec.Annotative == AnnotativeStates.False)
+                    if (blockRec.Annotative == AnnotativeStates.True)
                     {
                         ObjectContextManager ocm = doc.Database.ObjectContextManager;
                         ObjectContextCollection occ = ocm.GetContextCollection(annoScalesDict);
@@ -217,7 +217,7 @@ namespace acad_bimtools.Room
                                 {
                                     case "PLOCHA_MISTNOSTI":
                                         CleanupDictionary(doc, tr);
-                                        mCurveIdToTextRefId.Add(pl.Id.OldIdPtr, ar.Id.OldIdPtr);
+                                        mCurveIdToTextRefId[pl.Id.OldIdPtr] = ar.Id.OldIdPtr;
                                         UpdateExtensionDictionary(doc, tr);
                                         break;
                                 }
@@ -673,7 +673,7 @@ namespace acad_bimtools.Room
                         {
                             if (string.Equals(attreRef.Tag, "CISLO_MISTNOSTI"))
                             {
-                                if (attreRef.TextString.StartsWith(level))
+                                if (attreRef.TextString.StartsWith(level + "."))
                                 {
                                     string roomNumber = Regex.Replace(attreRef.TextString, "^" + level + "\\.", string.Empty);
                                     Match matchRoomNumber = Regex.Match(attreRef.TextString, @"\d{2}$");
@@ -742,7 +742,7 @@ namespace acad_bimtools.Room
                                     using (var blAtt = tr.GetObject(item, OpenMode.ForRead) as AttributeReference)
                                     {
                                         if (string.Equals(blAtt.Tag, "CISLO_MISTNOSTI") 
-                                            && blAtt.TextString.StartsWith(lvlString))
+                                            && blAtt.TextString.StartsWith(lvlString + "."))
                                         {
                                             // create collection - with short number and id
                                             filteredReferences.Add(roomLabel,blAtt.TextString);
@@ -810,9 +810,7 @@ namespace acad_bimtools.Room
                     int colOffset = 0;
                     
                     tb.InsertRows(0, headerHeight, 1);
-                    colOffset = 1;
                     
-                    tb.InsertColumns(0, settings.Scale * 10, columns.Count + 3);
                     tb.Columns[0].Width = settings.Scale * 11;
                     tb.Columns[1].Width = settings.Scale * 11;
                     tb.Columns[2].Width = settings.Scale * 15;

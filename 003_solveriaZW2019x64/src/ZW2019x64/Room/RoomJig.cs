@@ -71,6 +71,8 @@ namespace acad_bimtools.Room
             opts.BasePoint = Point3d.Origin;
             opts.UserInputControls = UserInputControls.NoZeroResponseAccepted;
             PromptPointResult res = prompts.AcquirePoint(opts);
+            if (res.Status != PromptStatus.OK)
+                return SamplerStatus.Cancel;
             Point3d d = res.Value.TransformBy(ucs.Inverse());
             if (pos == d)
                 return SamplerStatus.NoChange;

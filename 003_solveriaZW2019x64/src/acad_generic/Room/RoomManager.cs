@@ -159,7 +159,7 @@ namespace acad_bimtools.Room
 
                     tr.AddNewlyCreatedDBObject(blockReference, true);
 
-                    if (blockTableRecord.Annotative == AnnotativeStates.False)
+                    if (blockTableRecord.Annotative == AnnotativeStates.True)
                     {
                         ObjectContextCollection contextCollection = doc.Database.ObjectContextManager.GetContextCollection(annoScalesDict);
                         blockReference.AddContext(contextCollection.CurrentContext);
@@ -218,7 +218,7 @@ namespace acad_bimtools.Room
                                 {
                                     
                                     CleanupDictionary(doc, tr);
-                                    mCurveIdToTextRefId.Add(curve.Id.OldIdPtr, attributeReference.Id.OldIdPtr);
+                                    mCurveIdToTextRefId[curve.Id.OldIdPtr] = attributeReference.Id.OldIdPtr;
                                     UpdateExtensionDictionary(doc, tr);
                                 }
 

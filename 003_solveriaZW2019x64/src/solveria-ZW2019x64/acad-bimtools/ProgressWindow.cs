@@ -53,10 +53,9 @@ namespace TalriTor.Addon
             {
                 value = 0;
             }
-            else if (value > 3)
+            else if (value > 100)
             {
-                this.Hide();
-                return true;
+                value = 100;
             }
             this.ProgressForm.SetValue(value, false);
             return true;

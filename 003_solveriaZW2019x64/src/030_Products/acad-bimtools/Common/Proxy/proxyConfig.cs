@@ -8,7 +8,7 @@ namespace acad_bimtools.Common.Proxy
     {
         private const UInt32 INTERNET_OPTION_PROXY = 38;
 
-        [DllImport("wininet.dll", CharSet = CharSet.Auto, SetLastError = true)]
+        [DllImport("wininet.dll", CharSet = CharSet.Ansi, SetLastError = true)]
         private static extern Boolean InternetQueryOption(
             [In] IntPtr hInternet,
             UInt32 dwOption,

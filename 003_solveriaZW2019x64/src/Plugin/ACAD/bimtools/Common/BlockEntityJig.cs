@@ -63,7 +63,12 @@ namespace acad_bimtools.Common
             JigPromptPointOptions opts = new JigPromptPointOptions("\n" + LocalizationManager.GetString("PromptInsertPoint") + ":");
             opts.BasePoint = Point3d.Origin;
             opts.UserInputControls = UserInputControls.NoZeroResponseAccepted;
-            Point3d val = prompts.AcquirePoint(opts).Value.TransformBy(ucs.Inverse());
+            PromptPointResult res = prompts.AcquirePoint(opts);
+            if (res.Status != PromptStatus.OK)
+            {
+                return SamplerStatus.Cancel;
+            }
+            Point3d val = res.Value.TransformBy(ucs.Inverse());
             if (pos == val)
             {
                 return SamplerStatus.NoChange;

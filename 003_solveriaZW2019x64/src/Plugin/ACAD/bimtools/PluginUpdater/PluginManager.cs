@@ -28,11 +28,11 @@ namespace acad_bimtools.PluginUpdater
             FileInfo finfo = new FileInfo(Settings.Instance.UpdaterApp);
             if (finfo.Extension == ".zip")
             {
-                process.StartInfo.Arguments = string.Format("\"{0}\" {1} {2}", zipFile, "ACAD", App.lang, GetPluginsDir());
+                process.StartInfo.Arguments = string.Format("\"{0}\" {1} {2} \"{3}\"", zipFile, "ACAD", App.lang, GetPluginsDir());
             }
             else if (finfo.Extension == ".exe")
             {
-                process.StartInfo.Arguments = string.Format("\"{0}\" {1}", zipFile, "ZWCAD", App.lang);
+                process.StartInfo.Arguments = string.Format("\"{0}\" {1} {2}", zipFile, "ZWCAD", App.lang);
             }
             else
             {

@@ -26,7 +26,11 @@ namespace acad_bimtools.Cadastre.Objects
         {
             var avgRadius = (Rx + Ry) / 2;
             var length = Math.Sqrt(Math.Pow((end.X - start.X), 2) + Math.Pow((end.Y - start.Y), 2));
-            var angle = 2 * Math.Asin(length / 2 / avgRadius);
+            var angle = 2 * Math.Asin(Math.Min(length / 2 / avgRadius, 1.0)); // radius too small: scaled up to a half circle
+            if (LargeArc)
+            {
+                angle = 2 * Math.PI - angle;
+            }
             Bulge = Math.Tan(angle / 4);
             if (!Sweep)
             {

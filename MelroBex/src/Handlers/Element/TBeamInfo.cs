@@ -11,13 +11,13 @@ namespace MelroBex.Handlers.Element {
 
 		internal TBeamInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details) {
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.BeamInfo_GetAttributes(intPtr, out Attributes);
+				NativeInterface.BeamInfo_GetAttributes(intPtr, out Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.BeamInfo_GetPlacement(intPtr, out Placement);
+				NativeInterface.BeamInfo_GetPlacement(intPtr, out Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.BeamInfo_GetQuantities(intPtr, out Quantities);
+				NativeInterface.BeamInfo_GetQuantities(intPtr, out Quantities);
 			}
 		}
 
@@ -25,13 +25,13 @@ namespace MelroBex.Handlers.Element {
 			base.Store();
 
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.BeamInfo_SetAttributes(intPtr, Attributes);
+				NativeInterface.BeamInfo_SetAttributes(intPtr, Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.BeamInfo_SetPlacement(intPtr, Placement);
+				NativeInterface.BeamInfo_SetPlacement(intPtr, Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.BeamInfo_SetQuantities(intPtr, Quantities);
+				NativeInterface.BeamInfo_SetQuantities(intPtr, Quantities);
 			}
 		}
 

@@ -9,7 +9,7 @@ namespace MelroBex.Handlers.Element {
 
 		private readonly IntPtr	intPtrSegments;
 		public void AddSegment(TColumnSegmentAttributes segment) {
-			NativeIterface.ColumnInfo_AddAttributeSegment(intPtrSegments, segment);
+			NativeInterface.ColumnInfo_AddAttributeSegment(intPtrSegments, segment);
 		}
 	}
 
@@ -21,7 +21,7 @@ namespace MelroBex.Handlers.Element {
 		private readonly IntPtr	intPtrSegments;
 		public TCompositeQuantities CompositeQuantities;
 		public void AddSegment(TColumnSegmentQuantity segmentQuantity) {
-			NativeIterface.ColumnInfo_AddQuantitySegment(intPtrSegments, segmentQuantity);
+			NativeInterface.ColumnInfo_AddQuantitySegment(intPtrSegments, segmentQuantity);
 		}
 	}
 
@@ -33,13 +33,13 @@ namespace MelroBex.Handlers.Element {
 
 		internal TColumnInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details) {
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.ColumnInfo_GetAttributes(intPtr, out Attributes);
+				NativeInterface.ColumnInfo_GetAttributes(intPtr, out Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.ColumnInfo_GetPlacement(intPtr, out Placement);
+				NativeInterface.ColumnInfo_GetPlacement(intPtr, out Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.ColumnInfo_GetQuantities(intPtr, out Quantities);
+				NativeInterface.ColumnInfo_GetQuantities(intPtr, out Quantities);
 			}
 		}
 
@@ -47,13 +47,13 @@ namespace MelroBex.Handlers.Element {
 			base.Store();
 
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.ColumnInfo_SetAttributes(intPtr, Attributes);
+				NativeInterface.ColumnInfo_SetAttributes(intPtr, Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.ColumnInfo_SetPlacement(intPtr, Placement);
+				NativeInterface.ColumnInfo_SetPlacement(intPtr, Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.ColumnInfo_SetQuantities(intPtr, Quantities);
+				NativeInterface.ColumnInfo_SetQuantities(intPtr, Quantities);
 			}
 		}
 

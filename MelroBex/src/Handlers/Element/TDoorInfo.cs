@@ -11,13 +11,13 @@ namespace MelroBex.Handlers.Element {
 
 		internal TDoorInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details) {
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.DoorInfo_GetAttributes(intPtr, out Attributes);
+				NativeInterface.DoorInfo_GetAttributes(intPtr, out Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.DoorInfo_GetPlacement(intPtr, out Placement);
+				NativeInterface.DoorInfo_GetPlacement(intPtr, out Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.DoorInfo_GetQuantities(intPtr, out Quantities);
+				NativeInterface.DoorInfo_GetQuantities(intPtr, out Quantities);
 			}
 		}
 
@@ -25,13 +25,13 @@ namespace MelroBex.Handlers.Element {
 			base.Store();
 
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.DoorInfo_SetAttributes(intPtr, Attributes);
+				NativeInterface.DoorInfo_SetAttributes(intPtr, Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.DoorInfo_SetPlacement(intPtr, Placement);
+				NativeInterface.DoorInfo_SetPlacement(intPtr, Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.DoorInfo_SetQuantities(intPtr, Quantities);
+				NativeInterface.DoorInfo_SetQuantities(intPtr, Quantities);
 			}
 		}
 

@@ -36,13 +36,13 @@ namespace MelroBex.Handlers.Element {
 
 		internal TLampInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details) {
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.LampInfo_GetAttributes(intPtr, out Attributes);
+				NativeInterface.LampInfo_GetAttributes(intPtr, out Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.LampInfo_GetPlacement(intPtr, out Placement);
+				NativeInterface.LampInfo_GetPlacement(intPtr, out Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.LampInfo_GetQuantities(intPtr, out Quantities);
+				NativeInterface.LampInfo_GetQuantities(intPtr, out Quantities);
 			}
 		}
 
@@ -50,13 +50,13 @@ namespace MelroBex.Handlers.Element {
 			base.Store();
 
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.LampInfo_SetAttributes(intPtr, Attributes);
+				NativeInterface.LampInfo_SetAttributes(intPtr, Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.LampInfo_SetPlacement(intPtr, Placement);
+				NativeInterface.LampInfo_SetPlacement(intPtr, Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.LampInfo_SetQuantities(intPtr, Quantities);
+				NativeInterface.LampInfo_SetQuantities(intPtr, Quantities);
 			}
 		}
 

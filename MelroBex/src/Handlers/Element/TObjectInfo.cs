@@ -34,13 +34,13 @@ namespace MelroBex.Handlers.Element {
 
 		internal TObjectInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details) {
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.ObjectInfo_GetAttributes(intPtr, out Attributes);
+				NativeInterface.ObjectInfo_GetAttributes(intPtr, out Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.ObjectInfo_GetPlacement(intPtr, out Placement);
+				NativeInterface.ObjectInfo_GetPlacement(intPtr, out Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.ObjectInfo_GetQuantities(intPtr, out Quantities);
+				NativeInterface.ObjectInfo_GetQuantities(intPtr, out Quantities);
 			}
 		}
 
@@ -48,13 +48,13 @@ namespace MelroBex.Handlers.Element {
 			base.Store();
 
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.ObjectInfo_SetAttributes(intPtr, Attributes);
+				NativeInterface.ObjectInfo_SetAttributes(intPtr, Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.ObjectInfo_SetPlacement(intPtr, Placement);
+				NativeInterface.ObjectInfo_SetPlacement(intPtr, Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.ObjectInfo_SetQuantities(intPtr, Quantities);
+				NativeInterface.ObjectInfo_SetQuantities(intPtr, Quantities);
 			}
 		}
 

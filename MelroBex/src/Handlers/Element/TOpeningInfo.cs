@@ -11,13 +11,13 @@ namespace MelroBex.Handlers.Element {
 
 		internal TOpeningInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details) {
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.OpeningInfo_GetAttributes(intPtr, out Attributes);
+				NativeInterface.OpeningInfo_GetAttributes(intPtr, out Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.OpeningInfo_GetPlacement(intPtr, out Placement);
+				NativeInterface.OpeningInfo_GetPlacement(intPtr, out Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.OpeningInfo_GetQuantities(intPtr, out Quantities);
+				NativeInterface.OpeningInfo_GetQuantities(intPtr, out Quantities);
 			}
 		}
 
@@ -25,13 +25,13 @@ namespace MelroBex.Handlers.Element {
 			base.Store();
 
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.OpeningInfo_SetAttributes(intPtr, Attributes);
+				NativeInterface.OpeningInfo_SetAttributes(intPtr, Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.OpeningInfo_SetPlacement(intPtr, Placement);
+				NativeInterface.OpeningInfo_SetPlacement(intPtr, Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.OpeningInfo_SetQuantities(intPtr, Quantities);
+				NativeInterface.OpeningInfo_SetQuantities(intPtr, Quantities);
 			}
 		}
 

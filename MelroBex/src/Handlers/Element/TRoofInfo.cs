@@ -11,13 +11,13 @@ namespace MelroBex.Handlers.Element {
 
 		internal TRoofInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details) {
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.RoofInfo_GetAttributes(intPtr, out Attributes);
+				NativeInterface.RoofInfo_GetAttributes(intPtr, out Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.RoofInfo_GetPlacement(intPtr, out Placement);
+				NativeInterface.RoofInfo_GetPlacement(intPtr, out Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.RoofInfo_GetQuantities(intPtr, out Quantities);
+				NativeInterface.RoofInfo_GetQuantities(intPtr, out Quantities);
 			}
 		}
 
@@ -25,13 +25,13 @@ namespace MelroBex.Handlers.Element {
 			base.Store();
 
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.RoofInfo_SetAttributes(intPtr, Attributes);
+				NativeInterface.RoofInfo_SetAttributes(intPtr, Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.RoofInfo_SetPlacement(intPtr, Placement);
+				NativeInterface.RoofInfo_SetPlacement(intPtr, Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.RoofInfo_SetQuantities(intPtr, Quantities);
+				NativeInterface.RoofInfo_SetQuantities(intPtr, Quantities);
 			}
 		}
 

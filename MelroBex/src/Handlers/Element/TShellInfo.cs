@@ -11,13 +11,13 @@ namespace MelroBex.Handlers.Element {
 
 		internal TShellInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details) {
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.ShellInfo_GetAttributes(intPtr, out Attributes);
+				NativeInterface.ShellInfo_GetAttributes(intPtr, out Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.ShellInfo_GetPlacement(intPtr, out Placement);
+				NativeInterface.ShellInfo_GetPlacement(intPtr, out Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.ShellInfo_GetQuantities(intPtr, out Quantities);
+				NativeInterface.ShellInfo_GetQuantities(intPtr, out Quantities);
 			}
 		}
 
@@ -25,13 +25,13 @@ namespace MelroBex.Handlers.Element {
 			base.Store();
 
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.ShellInfo_SetAttributes(intPtr, Attributes);
+				NativeInterface.ShellInfo_SetAttributes(intPtr, Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.ShellInfo_SetPlacement(intPtr, Placement);
+				NativeInterface.ShellInfo_SetPlacement(intPtr, Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.ShellInfo_SetQuantities(intPtr, Quantities);
+				NativeInterface.ShellInfo_SetQuantities(intPtr, Quantities);
 			}
 		}
 

@@ -11,13 +11,13 @@ namespace MelroBex.Handlers.Element {
 
 		internal TSkylightInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details) {
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.SkylightInfo_GetAttributes(intPtr, out Attributes);
+				NativeInterface.SkylightInfo_GetAttributes(intPtr, out Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.SkylightInfo_GetPlacement(intPtr, out Placement);
+				NativeInterface.SkylightInfo_GetPlacement(intPtr, out Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.SkylightInfo_GetQuantities(intPtr, out Quantities);
+				NativeInterface.SkylightInfo_GetQuantities(intPtr, out Quantities);
 			}
 		}
 
@@ -25,13 +25,13 @@ namespace MelroBex.Handlers.Element {
 			base.Store();
 
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.SkylightInfo_SetAttributes(intPtr, Attributes);
+				NativeInterface.SkylightInfo_SetAttributes(intPtr, Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.SkylightInfo_SetPlacement(intPtr, Placement);
+				NativeInterface.SkylightInfo_SetPlacement(intPtr, Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.SkylightInfo_SetQuantities(intPtr, Quantities);
+				NativeInterface.SkylightInfo_SetQuantities(intPtr, Quantities);
 			}
 		}
 

@@ -10,13 +10,13 @@ namespace MelroBex.Handlers.Element {
 
 		internal TSlabInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details) {
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.SlabInfo_GetAttributes(intPtr, out Attributes);
+				NativeInterface.SlabInfo_GetAttributes(intPtr, out Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.SlabInfo_GetPlacement(intPtr, out Placement);
+				NativeInterface.SlabInfo_GetPlacement(intPtr, out Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.SlabInfo_GetQuantities(intPtr, out Quantities);
+				NativeInterface.SlabInfo_GetQuantities(intPtr, out Quantities);
 			}
 		}
 
@@ -24,13 +24,13 @@ namespace MelroBex.Handlers.Element {
 			base.Store();
 
 			if (details.HasFlag(DetailsType.Attributes)) {
-				NativeIterface.SlabInfo_SetAttributes(intPtr, Attributes);
+				NativeInterface.SlabInfo_SetAttributes(intPtr, Attributes);
 			}
 			if (details.HasFlag(DetailsType.Placement)) {
-				NativeIterface.SlabInfo_SetPlacement(intPtr, Placement);
+				NativeInterface.SlabInfo_SetPlacement(intPtr, Placement);
 			}
 			if (details.HasFlag(DetailsType.Quantities)) {
-				NativeIterface.SlabInfo_SetQuantities(intPtr, Quantities);
+				NativeInterface.SlabInfo_SetQuantities(intPtr, Quantities);
 			}
 		}
 

@@ -12,11 +12,11 @@ namespace MelroBex.Handlers.Element
         internal TWallInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details)
         {
             if(details.HasFlag(DetailsType.Attributes))
-                NativeIterface.WallInfo_GetAttributes(this.intPtr, out this.Attributes);
+                NativeInterface.WallInfo_GetAttributes(this.intPtr, out this.Attributes);
             if (details.HasFlag(DetailsType.Placement))
-                NativeIterface.WallInfo_GetPlacement(this.intPtr, out this.Placement);
+                NativeInterface.WallInfo_GetPlacement(this.intPtr, out this.Placement);
             if (details.HasFlag(DetailsType.Quantities))
-                NativeIterface.WallInfo_GetQuantities(this.intPtr, out this.Quantities);
+                NativeInterface.WallInfo_GetQuantities(this.intPtr, out this.Quantities);
 
         }
 
@@ -24,11 +24,11 @@ namespace MelroBex.Handlers.Element
         {
             base.Store();
             if (details.HasFlag(DetailsType.Attributes))
-                 NativeIterface.WallInfo_SetAttributes(this.intPtr, this.Attributes);
+                 NativeInterface.WallInfo_SetAttributes(this.intPtr, this.Attributes);
             if (details.HasFlag(DetailsType.Placement))
-                NativeIterface.WallInfo_SetPlacement(this.intPtr, this.Placement);
+                NativeInterface.WallInfo_SetPlacement(this.intPtr, this.Placement);
             if (details.HasFlag(DetailsType.Quantities))
-                NativeIterface.WallInfo_SetQuantities(this.intPtr, this.Quantities);
+                NativeInterface.WallInfo_SetQuantities(this.intPtr, this.Quantities);
         }
 
 

@@ -13,22 +13,22 @@ namespace MelroBex.Handlers.Element
         internal TWindowInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details)
         {
             if (details.HasFlag(DetailsType.Attributes))
-                NativeIterface.WindowInfo_GetAttributes(this.intPtr, out this.Attributes);
+                NativeInterface.WindowInfo_GetAttributes(this.intPtr, out this.Attributes);
             if (details.HasFlag(DetailsType.Placement))
-                NativeIterface.WindowInfo_GetPlacement(this.intPtr, out this.Placement);
+                NativeInterface.WindowInfo_GetPlacement(this.intPtr, out this.Placement);
             if (details.HasFlag(DetailsType.Quantities))
-                NativeIterface.WindowInfo_GetQuantities(this.intPtr, out this.Quantities);
+                NativeInterface.WindowInfo_GetQuantities(this.intPtr, out this.Quantities);
         }
 
         internal override void Store()
         {
             base.Store();
             if (details.HasFlag(DetailsType.Attributes))
-                NativeIterface.WindowInfo_SetAttributes(this.intPtr, this.Attributes);
+                NativeInterface.WindowInfo_SetAttributes(this.intPtr, this.Attributes);
             if (details.HasFlag(DetailsType.Placement))
-                NativeIterface.WindowInfo_SetPlacement(this.intPtr, this.Placement);
+                NativeInterface.WindowInfo_SetPlacement(this.intPtr, this.Placement);
             if (details.HasFlag(DetailsType.Quantities))
-                NativeIterface.WindowInfo_SetQuantities(this.intPtr, this.Quantities);
+                NativeInterface.WindowInfo_SetQuantities(this.intPtr, this.Quantities);
         }
 
         public override TElementPlacement? ElementPlacement => null;

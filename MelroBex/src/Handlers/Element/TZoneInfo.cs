@@ -15,17 +15,17 @@ namespace MelroBex.Handlers.Element
 
         public void AddRelatedElement(TElementType type, TStringId id)
         {
-            NativeIterface.ZonePlacement_AddRelatedElement(this.intPtr, type, id);
+            NativeInterface.ZonePlacement_AddRelatedElement(this.intPtr, type, id);
         }
 
         public void AddRelatedWallPart(TZoneWallPart part)
         {
-            NativeIterface.ZonePlacement_AddRelatedWallPart(this.intPtr, part);
+            NativeInterface.ZonePlacement_AddRelatedWallPart(this.intPtr, part);
         }
 
         public void AddRelatedBeamPart(TZoneBeamPart part)
         {
-            NativeIterface.ZonePlacement_AddRelatedBeamPart(this.intPtr, part);
+            NativeInterface.ZonePlacement_AddRelatedBeamPart(this.intPtr, part);
         }
     }
 
@@ -38,11 +38,11 @@ namespace MelroBex.Handlers.Element
         internal TZoneInfo(IntPtr intPtr, DetailsType details) : base(intPtr, details)
         {
             if(details.HasFlag(DetailsType.Attributes))
-                NativeIterface.ZoneInfo_GetAttributes(this.intPtr, out this.Attributes);
+                NativeInterface.ZoneInfo_GetAttributes(this.intPtr, out this.Attributes);
             if(details.HasFlag(DetailsType.Placement))
-                NativeIterface.ZoneInfo_GetPlacement(this.intPtr, out this.Placement);
+                NativeInterface.ZoneInfo_GetPlacement(this.intPtr, out this.Placement);
             if(details.HasFlag(DetailsType.Quantities))
-                NativeIterface.ZoneInfo_GetQuantities(this.intPtr, out this.Quantities);
+                NativeInterface.ZoneInfo_GetQuantities(this.intPtr, out this.Quantities);
 
         }
 
@@ -50,11 +50,11 @@ namespace MelroBex.Handlers.Element
         {            
             base.Store();
             if(details.HasFlag(DetailsType.Attributes))
-                NativeIterface.ZoneInfo_SetAttributes(this.intPtr, this.Attributes);
+                NativeInterface.ZoneInfo_SetAttributes(this.intPtr, this.Attributes);
             if(details.HasFlag(DetailsType.Placement))
-                NativeIterface.ZoneInfo_SetPlacement(this.intPtr, this.Placement);
+                NativeInterface.ZoneInfo_SetPlacement(this.intPtr, this.Placement);
             if(details.HasFlag(DetailsType.Quantities))
-                NativeIterface.ZoneInfo_SetQuantities(this.intPtr, this.Quantities);
+                NativeInterface.ZoneInfo_SetQuantities(this.intPtr, this.Quantities);
         }
 
         public override TElementPlacement? ElementPlacement => null;

@@ -5,7 +5,7 @@ using MelroBex.Handlers.Element.Definitions;
 namespace MelroBex.Handlers.Element
 {
     // ElementInfo.h: accessors of the element infos that the core hands to the element handlers
-    internal static class NativeIterface
+    internal static class NativeInterface
     {
         private const string KDLLImportName = SolveriaCommon.KDLLImportName;
 

@@ -15,7 +15,7 @@ namespace MelroBex
 		private StatusHandler					statusHandler;
 		private ProgressWindow					progressWindow;
 		private ProjectSettings					projectSettings;
-		private RequestsHandler					baseHandlers;
+		private RequestsHandler					requestsHandler;
 		private List<AddonHandlerBase>			addonHandlers;
 		private IAttributeHandler				attributeHandler;
 		private Handlers.IElementHandler		elementHandler;
@@ -192,7 +192,7 @@ namespace MelroBex
 			return false;
 		}
 
-		protected override void DoDisponse()
+		protected override void DoDispose()
 		{
 			if (m_Impl != IntPtr.Zero)
 			{
@@ -227,7 +227,7 @@ namespace MelroBex
 
 		protected void InitServer(int aPort = 24000, int aPortRange = 100)
 		{
-			baseHandlers = InitRequestsHandler();
+			requestsHandler = InitRequestsHandler();
 			InitHandlers(ref addonHandlers);
 
 			attributeHandler = InitAttributeHandler();
@@ -274,11 +274,11 @@ namespace MelroBex
 					}
 					return 0;
 				};
-				d_setAttributeUserData = (aAttributeType, attributeId, aOutUserData) =>
+				d_setAttributeUserData = (aAttributeType, attributeId, aUserData) =>
 				{
 					try
 					{
-						SolveriaUserData userData = new SolveriaUserData(aOutUserData);
+						SolveriaUserData userData = new SolveriaUserData(aUserData);
 						attributeHandler.SetAttributeUserData((AttributeType)aAttributeType, attributeId, userData);
 					}
 					catch (Exception e)

@@ -11,33 +11,33 @@ namespace MelroBex {
             this.index = index;
             this.name = name;
             var enumTypeFullName = this.GetType().FullName;
-            IDictionary<int, AdvancedEnum> enumType;
+            IDictionary<int, AdvancedEnum> enumValues;
             if (!values.ContainsKey(enumTypeFullName)) {
-                enumType = new Dictionary<int, AdvancedEnum>();
-                values.Add(enumTypeFullName, enumType);
+                enumValues = new Dictionary<int, AdvancedEnum>();
+                values.Add(enumTypeFullName, enumValues);
             } else {
-                enumType = values[enumTypeFullName];
+                enumValues = values[enumTypeFullName];
             }
-            enumType.Add(index, this);
+            enumValues.Add(index, this);
         }
 
-        public static implicit operator int(AdvancedEnum question) => question.index;
+        public static implicit operator int(AdvancedEnum enumValue) => enumValue.index;
 
 
         public override String ToString()
         => name;
-        public static implicit operator String(AdvancedEnum question) {
-            if (question == null) {
+        public static implicit operator String(AdvancedEnum enumValue) {
+            if (enumValue == null) {
                 return null;
             }
 
-            return question.ToString();
+            return enumValue.ToString();
         }
 
         public static AdvancedEnum FromName(String enumType, String name) {
             if (values.TryGetValue(enumType, out var enumValues)) {
-                foreach (var question in enumValues.Values) {
-                    if (question.name == name) { return question; }
+                foreach (var enumValue in enumValues.Values) {
+                    if (enumValue.name == name) { return enumValue; }
                 }
             }
             throw new Exception("No such item");

@@ -16,7 +16,7 @@ namespace MelroBex
 			return m_Impl;
 		}
 
-		protected virtual void DoDisponse()
+		protected virtual void DoDispose()
 		{
 			if (m_Impl != IntPtr.Zero)
 			{
@@ -27,7 +27,7 @@ namespace MelroBex
 
 		public void Dispose()
 		{
-			DoDisponse();
+			DoDispose();
 		}
 	}
 }

@@ -79,7 +79,7 @@ public class CoreCommandsTests
 				});
 
 				Assert.Equal(ok ? "OK" : "Cancel", (string)form.ShowDialog().ToString());
-				Assert.Equal("jnovak s3cret True", (string)(form.Username + " " + form.Password + " " + form.Rememeber));
+				Assert.Equal("jnovak s3cret True", (string)(form.Username + " " + form.Password + " " + form.Remember));
 			}
 	}
 

@@ -77,8 +77,8 @@ namespace acad_bimtools
 			autoCADVersion = ZwSoft.ZwCAD.ApplicationServices.Application.Version.Major.ToString() + "." + ZwSoft.ZwCAD.ApplicationServices.Application.Version.Minor.ToString();
 			autoCADBuild = ZwSoft.ZwCAD.ApplicationServices.Application.Version.Build.ToString();
 			autoCADRelease = ZwSoft.ZwCAD.ApplicationServices.Application.Version.ToString();
-			ZWCAD.IZcadApplication preferences = ZwSoft.ZwCAD.ApplicationServices.Application.ZcadApplication as ZWCAD.IZcadApplication;
-			_supportPath = preferences.Preferences.Files.SupportPath;
+			ZWCAD.IZcadApplication zcadApp = ZwSoft.ZwCAD.ApplicationServices.Application.ZcadApplication as ZWCAD.IZcadApplication;
+			_supportPath = zcadApp.Preferences.Files.SupportPath;
 
 			string settingsPath = Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + "/SolveRia/ZWCAD/" + GetAsciiUserName() + "/config.ini";
 			addon = new AutoCADAddon(settingsPath);

@@ -85,14 +85,14 @@ namespace acad_bimtools
         {
             ProgressForm progress = null;
             Document doc = Application.DocumentManager.MdiActiveDocument;
-            IGenerator MapGen = null;
+            IGenerator generator = null;
             try
             {
                 switch (e.AppToolType)
                 {
                     case AppToolType.Cadastre:
                     {
-                        MapGen = new MapGenerator(e);
+                        generator = new MapGenerator(e);
                         progress = new ProgressForm(LocalizationManager.GetString("GenProgress"), 100, "SolveRia Tools");
                         break;
                     }
@@ -102,7 +102,7 @@ namespace acad_bimtools
                         if (!generated)
                             throw new FileNotFoundException("\n" + LocalizationManager.GetString("ErrCadastreDataNotGenerated"));
                         progress = new ProgressForm(LocalizationManager.GetString("GenProgress"), 100, "SolveRia Tools");
-                        MapGen = new MapGenerator(e)
+                        generator = new MapGenerator(e)
                         {
                             SvgFromVfkFile = e.DownloadFile.Replace(".vfk", ".svg")
                         };
@@ -110,12 +110,12 @@ namespace acad_bimtools
                     }
                     case AppToolType.Detail:
                     {
-                        MapGen = new DetailGenerator(e);
+                        generator = new DetailGenerator(e);
                         break;
                     }
                     case AppToolType.Sandwich:
                     {
-                        MapGen = new SandwichGenerator(e);
+                        generator = new SandwichGenerator(e);
                         break;
                     }
                     default:
@@ -123,10 +123,10 @@ namespace acad_bimtools
                 }
                 using (doc.LockDocument())
                 {
-                    MapGen.Generate(doc, progress, e.TransformPoint);
+                    generator.Generate(doc, progress, e.TransformPoint);
                     if (e.UpdateZoom)
                     {
-                        MapGen.ShowMessage(doc);
+                        generator.ShowMessage(doc);
                     }
                 }
             }
@@ -150,9 +150,9 @@ namespace acad_bimtools
                     {
                         System.IO.File.Delete(e.XmlFile);
                     }
-                    if (MapGen != null && MapGen is MapGenerator)//tmp vfk->svg file
+                    if (generator != null && generator is MapGenerator)//tmp vfk->svg file
                     {
-                        string svgPath = (MapGen as MapGenerator).SvgFromVfkFile;
+                        string svgPath = (generator as MapGenerator).SvgFromVfkFile;
                         if (File.Exists(svgPath))
                             File.Delete(svgPath);
                     }

@@ -141,16 +141,16 @@ namespace acad_bimtools.Cadastre
                 // preprocess polygons
                 var layerDefinitions = new Dictionary<string, KeyValuePair<ObjectId, Color>>();
                 var textStyleDefinitions = new Dictionary<string, ObjectId>();
-                var paginateCounter = 0;
+                var elementCount = 0;
                 foreach (Group group in svg.Groups)
                 {
-                    PreprocessGroup(group, svgOrigin, multiply, targetDoc, ref paginateCounter, layerDefinitions,
+                    PreprocessGroup(group, svgOrigin, multiply, targetDoc, ref elementCount, layerDefinitions,
                         textStyleDefinitions, settings);
                 }
 
                 if (pf != null)
                 {
-                    pf.SetMaximum(paginateCounter);
+                    pf.SetMaximum(elementCount);
                     pf.Format = LocalizationManager.GetString("GenProgress", '\n');
                 }
 
@@ -165,7 +165,7 @@ namespace acad_bimtools.Cadastre
                         {
                             foreach (Group group in svg.Groups)
                             {
-                                ProcessGroup(group, svgOrigin, multiply, targetDoc, ref paginateCounter, layerDefinitions,
+                                ProcessGroup(group, svgOrigin, multiply, targetDoc, ref elementCount, layerDefinitions,
                                     textStyleDefinitions, settings, btr, tx, bt, pf);
                             }
 
@@ -191,7 +191,7 @@ namespace acad_bimtools.Cadastre
             Properties.Settings settings,
             BlockTableRecord modelSpace, ZwSoft.ZwCAD.DatabaseServices.Transaction tx, BlockTable bt, ProgressForm pf)
         {
-            const string assocationName = "parcel";
+            const string associationName = "parcel";
             bool hasParcelText = group.Layer == "BT_text_parcel" || group.Layer == "BT_hranice_parcel";
             ObjectId lid = targetDoc.Database.Clayer;
             Color lineColor = null;
@@ -280,7 +280,7 @@ namespace acad_bimtools.Cadastre
                             tx.AddNewlyCreatedDBObject(dbText, true);
                             if (hasParcelText && label.Id != null)
                             {
-                                AddExtensionDict(tx, assocationName, dbTextId, label.Id.ToString());
+                                AddExtensionDict(tx, associationName, dbTextId, label.Id.ToString());
                             }
                             pf?.Increment(1);
                         }

@@ -291,7 +291,7 @@ namespace TalriTor.Addon
             ((IntCompletedCallback)callback).Completed(0);
         }
 
-        int credenatialsAttemptFromSettings = 0;
+        int credentialsAttemptFromSettings = 0;
 
         protected override void GetCredentialsForRealm(string aResourceURI, bool aIsProxy, string aRealm, int aLastError, StringsCompletedCallback callback)
         {
@@ -300,29 +300,29 @@ namespace TalriTor.Addon
             if (sourceAddress == acad_bimtools.Properties.Settings.Default.ProxyAddress
                 && !string.IsNullOrEmpty(acad_bimtools.Properties.Settings.Default.ProxyUsername)
                 && !string.IsNullOrEmpty(acad_bimtools.Properties.Settings.Default.ProxyPassword)
-                && credenatialsAttemptFromSettings == 0)
+                && credentialsAttemptFromSettings == 0)
             {
-                credenatialsAttemptFromSettings++;
+                credentialsAttemptFromSettings++;
 
                 callback.Completed(acad_bimtools.Properties.Settings.Default.ProxyUsername, acad_bimtools.Properties.Settings.Default.ProxyPassword, 0);
             }
             else
             {
-                TalriTor.Catalogues.Forms.ProxyLoginForm proc = new TalriTor.Catalogues.Forms.ProxyLoginForm(sourceAddress);
+                TalriTor.Catalogues.Forms.ProxyLoginForm form = new TalriTor.Catalogues.Forms.ProxyLoginForm(sourceAddress);
 
-                DialogResult dr = proc.ShowDialog();
+                DialogResult dr = form.ShowDialog();
 
                 if (dr == DialogResult.OK)
                 {
-                    if (proc.Rememeber)
+                    if (form.Remember)
                     {
                         acad_bimtools.Properties.Settings.Default.ProxyAddress = sourceAddress;
-                        acad_bimtools.Properties.Settings.Default.ProxyUsername = proc.Username;
-                        acad_bimtools.Properties.Settings.Default.ProxyPassword = proc.Password;
+                        acad_bimtools.Properties.Settings.Default.ProxyUsername = form.Username;
+                        acad_bimtools.Properties.Settings.Default.ProxyPassword = form.Password;
                         acad_bimtools.Properties.Settings.Default.Save();
                     }
 
-                    callback.Completed(proc.Username, proc.Password, 0);
+                    callback.Completed(form.Username, form.Password, 0);
                 }
                 else
                 {

@@ -83,26 +83,26 @@ namespace acad_bimtools.Detail
             LayerFilterCollection lfc = lfTree.Root.NestedFilters;
 
             bool bNewFilter = true;
-            LayerFilter deatilGroup = null;
+            LayerFilter detailGroup = null;
             foreach (LayerFilter lf in lfc)
             {
                 if (lf.Name.Equals(CAD_DETAIL))
                 {
                     bNewFilter = false;
-                    deatilGroup = lf;
+                    detailGroup = lf;
                     break;
                 }
             }
             if (bNewFilter)
             {
-                deatilGroup = new LayerFilter();
-                deatilGroup.Name = CAD_DETAIL;
-                deatilGroup.FilterExpression = $"NAME == \"{CAD_DETAIL}*\"";
-                lfc.Add(deatilGroup);
+                detailGroup = new LayerFilter();
+                detailGroup.Name = CAD_DETAIL;
+                detailGroup.FilterExpression = $"NAME == \"{CAD_DETAIL}*\"";
+                lfc.Add(detailGroup);
             }
 
             bool bDetailId = true;
-            LayerFilterCollection lfcDetail = deatilGroup.NestedFilters;
+            LayerFilterCollection lfcDetail = detailGroup.NestedFilters;
             foreach (LayerFilter lf in lfcDetail)
             {
                 if (lf.Name.Equals(detailId))
@@ -158,11 +158,11 @@ namespace acad_bimtools.Detail
                         allowedLayerIds = new List<ObjectId>();
                         using (LayerTable lt = tx.GetObject(sourceDb.LayerTableId, OpenMode.ForRead) as LayerTable)
                         {
-                            foreach (var rx in dtl.Layers)
+                            foreach (var layer in dtl.Layers)
                             {
-                                if (lt.Has(rx))
+                                if (lt.Has(layer))
                                 {
-                                    ObjectId objId = lt[rx];
+                                    ObjectId objId = lt[layer];
                                     allowedLayerIds.Add(objId);
                                 }
                             }

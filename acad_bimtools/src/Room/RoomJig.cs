@@ -28,31 +28,31 @@ namespace acad_bimtools.Room {
         foreach (ObjectId id in br.AttributeCollection) {
           DBObject obj = tx.GetObject(id, OpenMode.ForRead);
 
-          AttributeReference br1 = obj as AttributeReference;
+          AttributeReference attRef = obj as AttributeReference;
           // If an AttributeReference
-          if (br1 != null) {
-            String s = br1.TextString;
+          if (attRef != null) {
+            String s = attRef.TextString;
             Field f = null;
-            if (br1.HasFields)
-              f = tx.GetObject(br1.GetField(), OpenMode.ForRead) as Field;
+            if (attRef.HasFields)
+              f = tx.GetObject(attRef.GetField(), OpenMode.ForRead) as Field;
 
-            br1.UpgradeOpen();
+            attRef.UpgradeOpen();
             // Get its AttributeDefinition
-            ObjectId id1 = this.atts[br1.ObjectId];
+            ObjectId id1 = this.atts[attRef.ObjectId];
             AttributeDefinition att = tx.GetObject(id1, OpenMode.ForRead) as AttributeDefinition;
             // Update its position and apply
-            br1.SetAttributeFromBlock(att, br.BlockTransform);
-            br1.Position = att.Position + br.Position.GetAsVector();
-            br1.AdjustAlignment(Entity.Database);
+            attRef.SetAttributeFromBlock(att, br.BlockTransform);
+            attRef.Position = att.Position + br.Position.GetAsVector();
+            attRef.AdjustAlignment(Entity.Database);
 
             if (f != null) {
               Field f1 = new Field(f.GetFieldCode());
               f1.Evaluate();
-              br1.SetField(f1);
+              attRef.SetField(f1);
 
 
             } else
-              br1.TextString = s;
+              attRef.TextString = s;
           }
         }
       }

@@ -314,12 +314,12 @@ namespace acad_bimtools.Room
                                 }
                             }
                             String sKeyNamePoly = "BT_ROOM_TAG_DICTIONARY";
-                            DBDictionary dolPoly = tx.GetObject(ms.ExtensionDictionary, OpenMode.ForRead) as DBDictionary;
-                            if (dolPoly.Contains(sKeyNamePoly))
+                            DBDictionary tagDict = tx.GetObject(ms.ExtensionDictionary, OpenMode.ForRead) as DBDictionary;
+                            if (tagDict.Contains(sKeyNamePoly))
                             {
                                 
                                 // We check for the name of the Xrecord in the dictionary.
-                                ObjectId xrecOId = dolPoly.GetAt(sKeyNamePoly);
+                                ObjectId xrecOId = tagDict.GetAt(sKeyNamePoly);
                                 Xrecord xRec = tx.GetObject(xrecOId, OpenMode.ForRead) as Xrecord;
                                 using (ResultBuffer resultBuf = xRec.Data)
                                 {
@@ -330,11 +330,11 @@ namespace acad_bimtools.Room
                             }
                             
                             String sKeyNameTable = "BT_ROOM_TABLE_DICTIONARY";
-                            DBDictionary dolTable = tx.GetObject(ms.ExtensionDictionary, OpenMode.ForRead) as DBDictionary;
-                            if (dolTable.Contains(sKeyNameTable))
+                            DBDictionary tableDict = tx.GetObject(ms.ExtensionDictionary, OpenMode.ForRead) as DBDictionary;
+                            if (tableDict.Contains(sKeyNameTable))
                             { 
 
-                                ObjectId xrecOId = dolTable.GetAt(sKeyNameTable);
+                                ObjectId xrecOId = tableDict.GetAt(sKeyNameTable);
                                 Xrecord xRec = tx.GetObject(xrecOId, OpenMode.ForRead) as Xrecord;
                                 using (ResultBuffer resultBuf = xRec.Data)
                                 {
@@ -475,33 +475,33 @@ namespace acad_bimtools.Room
                             ms.DowngradeOpen();
                     }
                     String sKeyName = "BT_ROOM_TAG_DICTIONARY";
-                    DBDictionary dolPoly = tx.GetObject(ms.ExtensionDictionary,
+                    DBDictionary tagDict = tx.GetObject(ms.ExtensionDictionary,
                                                          OpenMode.ForWrite) as DBDictionary;
 
                     using (Xrecord xRec = new Xrecord())
                     {
-                        dolPoly.UpgradeOpen();
+                        tagDict.UpgradeOpen();
                         using (ResultBuffer resultBuf = new ResultBuffer())
                         {
                             resultBuf.Add(new TypedValue((int)DxfCode.Text, value));
                             xRec.Data = resultBuf;
-                            dolPoly.SetAt(sKeyName, xRec);
+                            tagDict.SetAt(sKeyName, xRec);
                             tx.AddNewlyCreatedDBObject(xRec, true);
                         }
                     }
 
                     String sKeyNameTable = "BT_ROOM_TABLE_DICTIONARY";
-                    DBDictionary dolTable = tx.GetObject(ms.ExtensionDictionary,
+                    DBDictionary tableDict = tx.GetObject(ms.ExtensionDictionary,
                                                          OpenMode.ForWrite) as DBDictionary;
                     using (Xrecord xRec = new Xrecord())
                     {
-                        dolTable.UpgradeOpen();
+                        tableDict.UpgradeOpen();
                         using (ResultBuffer resultBuf = new ResultBuffer())
                         {
                             resultBuf.Add(new TypedValue((int)DxfCode.Text, tableValue));
                             xRec.Data = resultBuf;
 
-                            dolTable.SetAt(sKeyNameTable, xRec);
+                            tableDict.SetAt(sKeyNameTable, xRec);
 
                             tx.AddNewlyCreatedDBObject(xRec, true);
                         }
@@ -716,11 +716,11 @@ namespace acad_bimtools.Room
 
             using (Transaction tr = doc.Database.TransactionManager.StartTransaction())
             {
-                string xFull = $"{roomBlockName}_{settings.Scale}";
+                string blockName = $"{roomBlockName}_{settings.Scale}";
                 BlockTable bt = tr.GetObject(doc.Database.BlockTableId, OpenMode.ForRead) as BlockTable;
-                if (bt.Has(xFull))
+                if (bt.Has(blockName))
                 {
-                    var btr = tr.GetObject(bt[xFull], OpenMode.ForRead) as BlockTableRecord;
+                    var btr = tr.GetObject(bt[blockName], OpenMode.ForRead) as BlockTableRecord;
                     ObjectIdCollection oRefs = btr.GetBlockReferenceIds(true, false);
                     if(oRefs == null || oRefs.Count == 0)
                     {

@@ -742,18 +742,18 @@ namespace acad_bimtools.Cadastre
                 }
             }
 
-            Point grt = group.GetTranslation() ?? new Point(0,0);
-            Point brt = image.GetTranslation() ?? new Point(0,0);
+            Point groupTranslation = group.GetTranslation() ?? new Point(0,0);
+            Point imageTranslation = image.GetTranslation() ?? new Point(0,0);
             
-            Point sumt = new Point(grt.X + brt.X, grt.Y + brt.Y);
+            Point resultTranslation = new Point(groupTranslation.X + imageTranslation.X, groupTranslation.Y + imageTranslation.Y);
             
             double rot = group.GetRotation() + image.GetRotation();
             
-            Point grsc =group.GetScale() ?? new Point(1,1);
-            Point brsc = image.GetScale() ?? new Point(1,1);
+            Point groupScale =group.GetScale() ?? new Point(1,1);
+            Point imageScale = image.GetScale() ?? new Point(1,1);
             
-            double sclX = grsc.X * brsc.X;
-            double sclY = grsc.Y * brsc.Y;
+            double sclX = groupScale.X * imageScale.X;
+            double sclY = groupScale.Y * imageScale.Y;
             
             // Get the target drawing's database
             Database acCurDb = targetDoc.Database;
@@ -761,20 +761,20 @@ namespace acad_bimtools.Cadastre
             using (Transaction acTrans = acCurDb.TransactionManager.StartTransaction())
             {
                 // Get the dictionary containing the images
-                ObjectId rdoctId = RasterImageDef.GetImageDictionary(acCurDb);
-                if (rdoctId.IsNull)
+                ObjectId imageDictId = RasterImageDef.GetImageDictionary(acCurDb);
+                if (imageDictId.IsNull)
                 {
-                    rdoctId = RasterImageDef.CreateImageDictionary(acCurDb);
+                    imageDictId = RasterImageDef.CreateImageDictionary(acCurDb);
                 }
-                using (DBDictionary rdoct = (DBDictionary)acTrans.GetObject(rdoctId, OpenMode.ForRead))
+                using (DBDictionary imageDict = (DBDictionary)acTrans.GetObject(imageDictId, OpenMode.ForRead))
                 {
                     // Check to see if the raster def already exists
                     ObjectId rdefId;
                     RasterImageDef rdef;
                     bool tempDef = false;
-                    if (rdoct.Contains(imgFile))
+                    if (imageDict.Contains(imgFile))
                     {
-                        rdefId = rdoct.GetAt(imgFile);
+                        rdefId = imageDict.GetAt(imgFile);
                         rdef = acTrans.GetObject(rdefId, OpenMode.ForWrite) as RasterImageDef;
                     }
                     else
@@ -796,8 +796,8 @@ namespace acad_bimtools.Cadastre
                         {
                             return false;
                         }
-                        rdoct.UpgradeOpen();
-                        rdefId = rdoct.SetAt(imgFile, acRasterDef);
+                        imageDict.UpgradeOpen();
+                        rdefId = imageDict.SetAt(imgFile, acRasterDef);
                         acTrans.AddNewlyCreatedDBObject(acRasterDef, true);
                         rdef = acRasterDef;
                         tempDef = true;
@@ -823,9 +823,9 @@ namespace acad_bimtools.Cadastre
                                 Vector3d ptXAxisOrient = new Vector3d(dXSizeInDrawingUnits, 0, 0);
                                 Vector3d ptYAxisOrient = new Vector3d(0, dYSizeInDrawingUnits, 0);
 
-                                Point3d insertPointt = new Point3d(image.X, image.Y, 0);
+                                Point3d insertPoint = new Point3d(image.X, image.Y, 0);
 
-                                CoordinateSystem3d coordSystem = new CoordinateSystem3d(insertPointt, ptXAxisOrient,
+                                CoordinateSystem3d coordSystem = new CoordinateSystem3d(insertPoint, ptXAxisOrient,
                                     ptYAxisOrient);
                                 acRaster.Orientation = coordSystem;
 
@@ -833,7 +833,7 @@ namespace acad_bimtools.Cadastre
                                 {
                                     acRaster.TransformBy(Matrix3d.Rotation(-rot, Vector3d.ZAxis, new Point3d()));
                                     acRaster.TransformBy(Matrix3d.Scaling(sclX * multiply, new Point3d()));
-                                    acRaster.TransformBy(Matrix3d.Displacement(new Vector3d(sumt.X * multiply,  sumt.Y  * multiply, 0)));
+                                    acRaster.TransformBy(Matrix3d.Displacement(new Vector3d(resultTranslation.X * multiply,  resultTranslation.Y  * multiply, 0)));
                                     acRaster.TransformBy(Matrix3d.Displacement(new Vector3d(-1.0 * origin.X * multiply, -1.0 * origin.Y * multiply, 0)));
 
                                 }
@@ -864,10 +864,10 @@ namespace acad_bimtools.Cadastre
                                 double offsetX = width / 2;
                                 double offsetY = height / 2;
 
-                                Point3d newInsertPoint = new Point3d(sumt.X - origin.X, sumt.Y - origin.Y, 0);
+                                Point3d newInsertPoint = new Point3d(resultTranslation.X - origin.X, resultTranslation.Y - origin.Y, 0);
                                 Point3d rotatedPoint = new Point3d(newInsertPoint.X - offsetX, newInsertPoint.Y - offsetY, newInsertPoint.Z);
                                 
-                                Point3d rotCenter = insertPointt;
+                                Point3d rotCenter = insertPoint;
                                 var rp1 = RotatePoint(rotatedPoint, rotCenter, -rot);
                                 var rp2 = RotatePoint(rotatedPoint, rotCenter, rot);
 

@@ -70,10 +70,10 @@ namespace acad_bimtools.Common
                                 var buffEnum = xrec.Data.GetEnumerator();
                                 while (buffEnum.MoveNext())
                                 {
-                                    var type = buffEnum.Current;
-                                    if (type.TypeCode == (short)dxfCode)
+                                    var typedValue = buffEnum.Current;
+                                    if (typedValue.TypeCode == (short)dxfCode)
                                     {
-                                        obj = type.Value;
+                                        obj = typedValue.Value;
                                         break;
                                     }
                                 }

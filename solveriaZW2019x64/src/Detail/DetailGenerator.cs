@@ -68,34 +68,34 @@ namespace acad_bimtools.Detail
         private void AddLayerFilter(ZwSoft.ZwCAD.ApplicationServices.Document targetDoc, string detailId) {
             LayerFilterTree lfTree = targetDoc.Database.LayerFilters;
             LayerFilterCollection lfc = lfTree.Root.NestedFilters;
-            bool found_at_level1 = true;
+            bool missing_at_level1 = true;
             LayerFilter lf_level1 = null;
 
             foreach (LayerFilter lf in lfc) {
                 if (lf.Name.Equals(CAD_DETAIL)) {
-                    found_at_level1 = false;
+                    missing_at_level1 = false;
                     lf_level1 = lf;
                     break;
                 }
             }
 
-            if (found_at_level1) {
+            if (missing_at_level1) {
                 lf_level1 = new LayerFilter();
                 lf_level1.Name = CAD_DETAIL;
                 lf_level1.FilterExpression = string.Format("NAME == \"{0}*\"", CAD_DETAIL);
                 lfc.Add(lf_level1);
             }
 
-            bool found_at_level2 = true;
+            bool missing_at_level2 = true;
             LayerFilterCollection lfc_2 = lf_level1.NestedFilters;
             foreach (LayerFilter filter in lfc_2) {
                 if (filter.Name.Equals(detailId)) {
-                    found_at_level2 = false;
+                    missing_at_level2 = false;
                     break;
                 }
             }
                        
-            if (found_at_level2) {
+            if (missing_at_level2) {
                 LayerFilter lf_level2 = new LayerFilter();
                 lf_level2.Name = detailId;
                 lf_level2.FilterExpression = string.Format("NAME == \"{0}_{1}*\"", CAD_DETAIL, detailId);

@@ -139,14 +139,14 @@ namespace acad_bimtools.Room
 
 
                 // open the active BlockTableRecord (model space or a layout)
-                var activeSpaceId = tr.GetObject(doc.Database.CurrentSpaceId,
+                var activeSpace = tr.GetObject(doc.Database.CurrentSpaceId,
                   OpenMode.ForWrite);
 
                 using (var model = tr.GetObject(doc.Database.CurrentSpaceId, OpenMode.ForWrite) as BlockTableRecord)
                 {
-                    var curveGUID = curve.Id.OldIdPtr.ToString();
+                    var curveIdPtr = curve.Id.OldIdPtr.ToString();
 
-                    var areaId = curve.Area;
+                    var curveArea = curve.Area;
 
 
                     doc.Database.ObjectModified += new ObjectEventHandler(ObjectModified);

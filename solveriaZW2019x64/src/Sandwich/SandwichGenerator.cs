@@ -56,7 +56,7 @@ namespace acad_bimtools.Sandwich
             double CIRCLE_R = sandwich.Scale * 4.0;
             double TAG_OFFSET = sandwich.Scale * 6.0;
             double VYTAZENI = sandwich.Scale * 40.0;
-            double SCALE003 = sandwich.Scale / 25.0;
+            double UNIT_SCALE = sandwich.Scale / 25.0;
 
             //ziskame aktualni dokument
             Document doc = Application.DocumentManager.MdiActiveDocument;
@@ -129,7 +129,7 @@ namespace acad_bimtools.Sandwich
                         //vlastni vykresleni
                         foreach (Material mat in materials)
                         {
-                            double width_scaled = mat.Width * SCALE003;
+                            double width_scaled = mat.Width * UNIT_SCALE;
 
                             //kresleni sraf
                             if (!string.IsNullOrEmpty(mat.Hatch))
@@ -204,7 +204,7 @@ namespace acad_bimtools.Sandwich
                         double pos1 = width;
                         double pos2 = 0;
                         double pos3 = 0;
-                        double PocatekPopisu = materials[0].Width * SCALE003;
+                        double PocatekPopisu = materials[0].Width * UNIT_SCALE;
 
                         Polyline polyline2 = null;
 

@@ -20,7 +20,7 @@ namespace TalriTor.Addon
         public IEnumerable<string> AdditionalFiles { get; set; }
 
         AddonCommand catalogue;
-        int credenatialsAttemptFromSettings = 0;
+        int credentialsAttemptFromSettings = 0;
         ProgressWindow progressWindow;
 
         public AutoCADAddon(string configFile) :
@@ -121,26 +121,26 @@ namespace TalriTor.Addon
 
         MelroBex.Point2D ParseTransformation(string transformFile)
         {
-            var transforamtion = File.ReadAllText(transformFile).Split(',');
-            if (transforamtion.Length == 2)
+            var transformation = File.ReadAllText(transformFile).Split(',');
+            if (transformation.Length == 2)
             {
                 var result = new MelroBex.Point2D();
                 try
                 {
-                    result.X = double.Parse(transforamtion[0]);
-                    result.Y = double.Parse(transforamtion[1]);
+                    result.X = double.Parse(transformation[0]);
+                    result.Y = double.Parse(transformation[1]);
                 }
                 catch (Exception)
                 {
-                    result.X = double.Parse(transforamtion[0].Replace('.', ','));
-                    result.Y = double.Parse(transforamtion[1].Replace('.', ','));
+                    result.X = double.Parse(transformation[0].Replace('.', ','));
+                    result.Y = double.Parse(transformation[1].Replace('.', ','));
                 }
                 return result;
             }
             else
             {
                 Console.WriteLine("ParseTransformation - 6 parts");
-                return new MelroBex.Point2D() { X = double.Parse(transforamtion[4]), Y = double.Parse(transforamtion[5]) };
+                return new MelroBex.Point2D() { X = double.Parse(transformation[4]), Y = double.Parse(transformation[5]) };
             }
         }
 
@@ -165,7 +165,7 @@ namespace TalriTor.Addon
                 else if (catalogue == AddonCommand.Cadastre)
                 {
                     var svgFiles = GetExtractedFiles().Where(x => x.EndsWith(".svg"));
-                    var addtitonalFiles = GetExtractedFiles().Where(x => x.EndsWith(".png") || x.EndsWith(".jpg"));
+                    var additionalFiles = GetExtractedFiles().Where(x => x.EndsWith(".png") || x.EndsWith(".jpg"));
                     Dictionary<long, string> dict = new Dictionary<long, string>();
                     foreach (var currentSvgFile in svgFiles)
                     {
@@ -196,7 +196,7 @@ namespace TalriTor.Addon
                                 {
                                     AppToolType = AppToolType.Cadastre,
                                     DownloadFile = key.Value,
-                                    AdditionalFiles = addtitonalFiles,
+                                    AdditionalFiles = additionalFiles,
                                     TransformPoint = transformPoint,
                                     UpdateZoom = updateZoom
                                 });
@@ -207,7 +207,7 @@ namespace TalriTor.Addon
                                 {
                                     AppToolType = AppToolType.Cadastre,
                                     DownloadFile = key.Value,
-                                    AdditionalFiles = addtitonalFiles,
+                                    AdditionalFiles = additionalFiles,
                                     TransformPoint = new MelroBex.Point2D(),
                                     UpdateZoom = updateZoom
                                 });
@@ -241,9 +241,9 @@ namespace TalriTor.Addon
             if (inputData == acad_bimtools.Properties.Settings.Default.ProxyAddress &&
                 !string.IsNullOrEmpty(acad_bimtools.Properties.Settings.Default.ProxyUsername) &&
                 !string.IsNullOrEmpty(acad_bimtools.Properties.Settings.Default.ProxyPassword) &&
-                credenatialsAttemptFromSettings == 0)
+                credentialsAttemptFromSettings == 0)
             {
-                credenatialsAttemptFromSettings++;
+                credentialsAttemptFromSettings++;
                 callback.Completed(acad_bimtools.Properties.Settings.Default.ProxyUsername, acad_bimtools.Properties.Settings.Default.ProxyPassword, 0);
                 return;
             }
@@ -252,7 +252,7 @@ namespace TalriTor.Addon
             var result = form.ShowDialog();
             if (result == DialogResult.OK)
             {
-                if (form.Rememeber)
+                if (form.Remember)
                 {
                     acad_bimtools.Properties.Settings.Default.ProxyAddress = inputData;
                     acad_bimtools.Properties.Settings.Default.ProxyUsername = form.Username;

@@ -27,7 +27,7 @@ namespace TalriTor.Catalogues.Forms
 			get { return tbPassword.Text; }
 		}
 
-		public bool Rememeber
+		public bool Remember
 		{
 			get { return chbRemember.Checked; }
 		}

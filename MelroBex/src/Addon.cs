@@ -163,7 +163,7 @@ namespace MelroBex
 				JsonCompletedCallback callback = new JsonCompletedCallback(aCompletable);
 				if (projectSettings == null)
 				{
-					((IntCompletedCallback)callback).Completed(-1);
+					callback.Completed(-1);
 					return;
 				}
 				projectSettings.ReadSystemProperties(callback);

@@ -67,9 +67,7 @@ namespace acad_bimtools
 		}
 		static string GetAsciiUserName()
 		{
-			string coded_name = "";
-			coded_name = RemoveStringDiacritics(Environment.UserName);
-			return coded_name;
+			return RemoveStringDiacritics(Environment.UserName);
 		}
 		void IExtensionApplication.Initialize()
 		{
@@ -124,8 +122,7 @@ namespace acad_bimtools
 
 		private void WriteAliasesInPGPFile(string supportPath)
 		{
-			var supportPaths = supportPath;
-			var paths = supportPaths.Split(new[] { ';' });
+			var paths = supportPath.Split(new[] { ';' });
 			foreach (var path in paths)
 			{
 				var pgpfilename = GetPGPAliasesFileName();

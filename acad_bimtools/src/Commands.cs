@@ -50,8 +50,7 @@ namespace acad_bimtools
 		{
 			get
 			{
-				bool flag = object.ReferenceEquals(Commands.resourceMan, null);
-				if (flag)
+				if (object.ReferenceEquals(Commands.resourceMan, null))
 				{
 					ResourceManager resourceManager = new ResourceManager("acad_bimtools.Commands", typeof(Commands).Assembly);
 					Commands.resourceMan = resourceManager;

@@ -188,8 +188,7 @@ namespace acad_bimtools
 		{
 			get
 			{
-				var pluginVer = "2023";
-				return pluginVer;
+				return "2023";
 			}
 		}
 	}

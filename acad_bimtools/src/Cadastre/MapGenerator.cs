@@ -280,7 +280,7 @@ namespace acad_bimtools.Cadastre
                             tx.AddNewlyCreatedDBObject(dbText, true);
                             if (hasParcelText && label.Id != null)
                             {
-                                AddExtensionDict(tx, associationName, dbTextId, label.Id.ToString());
+                                AddExtensionDict(tx, associationName, dbTextId, label.Id);
                             }
                             pf?.Increment(1);
                         }
@@ -512,7 +512,7 @@ namespace acad_bimtools.Cadastre
                 tx.AddNewlyCreatedDBObject(polyLine, true);
                 if (hasParcelId && path.Id != null)
                 {
-                    AddExtensionDict(tx, "parcel", plineId, path.Id.ToString());
+                    AddExtensionDict(tx, "parcel", plineId, path.Id);
                 }
             }
         }
@@ -527,14 +527,13 @@ namespace acad_bimtools.Cadastre
         /// <returns>Returns circle with inserted entries</returns>
         private Circle GetCircle(Objects.Circle circle, Point svgOrigin, double multiply, ObjectId layerId)
         {
-            Circle circ = new Circle
+            return new Circle
             {
                 Center = GetTransformedPoint3d(circle.GetCenter(), svgOrigin, multiply),
                 Radius = circle.R,
                 Normal = new Vector3d(0, 0, 1),
                 LayerId = layerId
             };
-            return circ;
         }
 
         /// <summary>
@@ -542,13 +541,12 @@ namespace acad_bimtools.Cadastre
         /// </summary>
         private Line GetLine(Objects.Line line, Point svgOrigin, double multiply, ObjectId layerId)
         {
-            var l = new Line
+            return new Line
             {
                 StartPoint = GetTransformedPoint3d(line.GetPoint1(), svgOrigin, multiply),
                 EndPoint = GetTransformedPoint3d(line.GetPoint2(), svgOrigin, multiply),
                 LayerId = layerId
             };
-            return l;
         }
 
         private Color GetColorFromStyle(string style)
@@ -574,8 +572,7 @@ namespace acad_bimtools.Cadastre
                             if (red == 0 && green == 0 && blue == 0)
                                 return null;
 
-                            Color c = Color.FromRgb((byte)red, (byte)green, (byte)blue);
-                            return c;
+                            return Color.FromRgb((byte)red, (byte)green, (byte)blue);
                         }
                         return NamedColorToColor(color);
                     }

@@ -18,11 +18,9 @@ namespace acad_bimtools.Cadastre
 
             if(vfkFile.Parameters!=null)
             {
-                string str_units = vfkFile.Parameters["units"];
-                int.TryParse(str_units, out units);
+                int.TryParse(vfkFile.Parameters["units"], out units);
 
-                string str_bOriginAtCentre = vfkFile.Parameters["origin"];
-                bOriginAtCentre = (str_bOriginAtCentre == "1");
+                bOriginAtCentre = (vfkFile.Parameters["origin"] == "1");
             }
 
             return CadastreTools_ParseVfk(vfkPath, units, bOriginAtCentre);

@@ -288,7 +288,7 @@ namespace TalriTor.Addon
                 return;
             }
 
-            ((IntCompletedCallback)callback).Completed(0);
+            callback.Completed(0);
         }
 
         int credentialsAttemptFromSettings = 0;
@@ -326,7 +326,7 @@ namespace TalriTor.Addon
                 }
                 else
                 {
-                    ((IntCompletedCallback)callback).Completed(-1);
+                    callback.Completed(-1);
                 }
             }
         }

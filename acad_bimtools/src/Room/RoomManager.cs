@@ -783,8 +783,7 @@ namespace acad_bimtools.Room
             double headerHeight = settings.Scale * 6;
             using (var tb = new Table())
             {
-                List<TableColumn> columns = new List<TableColumn>();
-                columns = GetTableColumns();
+                List<TableColumn> columns = GetTableColumns();
                 try
                 {
                     ObjectId textStyleId = styleManager.CreateTextStyle(doc, $"BT_{roomHeight}", roomHeight, settings.Font,
@@ -943,8 +942,7 @@ namespace acad_bimtools.Room
             double roomHeight = settings.Scale * 3;
             double headerHeight = settings.Scale * 6;
             double totalArea = 0;
-            int i = 1;
-            i = 2;
+            int i = 2;
             foreach (var blockRefId in sortedFilteredRefs)
             {
                 var blRef = tx.GetObject(blockRefId, OpenMode.ForRead) as BlockReference;

@@ -247,7 +247,7 @@ namespace acad_bimtools.Cadastre
                             tx.AddNewlyCreatedDBObject(text, true);
                             if (parcel && label.Id != null)
                             {
-                                AddExtensionDict(tx, "parcel", objId, label.Id.ToString());
+                                AddExtensionDict(tx, "parcel", objId, label.Id);
                             }
 
                             pf?.Increment(1);
@@ -486,7 +486,7 @@ namespace acad_bimtools.Cadastre
                 tx.AddNewlyCreatedDBObject(pl, true);
                 if (hasParcelId && path.Id != null)
                 {
-                    AddExtensionDict(tx, "parcel", objId, path.Id.ToString());
+                    AddExtensionDict(tx, "parcel", objId, path.Id);
                 }
             }
         }

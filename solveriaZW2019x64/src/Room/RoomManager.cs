@@ -622,8 +622,7 @@ namespace acad_bimtools.Room
         {
             ObjectId objectId = new ObjectId(value);
             DBObject obj = tx.GetObject(objectId, OpenMode.ForRead);
-            Handle handle = obj.Handle;
-            return handle.Value;
+            return obj.Handle.Value;
         }
         
 
@@ -739,7 +738,7 @@ namespace acad_bimtools.Room
                                     var match = System.Text.RegularExpressions.Regex.Match(attr.TextString, @"\d{2}$");
                                     if (match.Success)
                                     {
-                                        numbers.Add((int) Convert.ToInt16(match.Groups[0].Value));
+                                        numbers.Add(Convert.ToInt16(match.Groups[0].Value));
                                     }
                                 }
                                 break;
@@ -851,8 +850,7 @@ namespace acad_bimtools.Room
 
             using (Table tb = new Table())
             {
-                var columns = new List<TableColumn>();
-                columns = GetTableColumns();
+                var columns = GetTableColumns();
 
                 try
                 {

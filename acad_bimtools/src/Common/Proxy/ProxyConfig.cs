@@ -22,9 +22,7 @@ namespace acad_bimtools.Common.Proxy
 
                 if (InternetQueryOption(IntPtr.Zero, InternetOptionProxy, buffer, ref length))
                 {
-                    var info = (InternetProxyInfo)Marshal.PtrToStructure(buffer, typeof(InternetProxyInfo));
-
-                    return info;
+                    return (InternetProxyInfo)Marshal.PtrToStructure(buffer, typeof(InternetProxyInfo));
                 }
                 else
                 {

@@ -53,7 +53,7 @@ namespace TalriTor.Addon
 
                                 if (string.IsNullOrEmpty(lastProjectSettingsStr))
                                 {
-                                  ((IntCompletedCallback)callback).Completed( 0);
+                                  callback.Completed( 0);
                                 }
                                 else
                                 {
@@ -72,7 +72,7 @@ namespace TalriTor.Addon
                 }
                 else
                 {
-                    ((IntCompletedCallback)callback).Completed(-1);
+                    callback.Completed(-1);
                 }
                 });
             }

@@ -48,7 +48,7 @@ namespace TalriTor.Addon
             {
                 return true;
             }
-            int value = (int)(100.0 * (aValue - aMinValue) / (double)(aMaxValue - aMinValue));
+            int value = (int)(100.0 * (aValue - aMinValue) / (aMaxValue - aMinValue));
             if (value < 0)
             {
                 value = 0;

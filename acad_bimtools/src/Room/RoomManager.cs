@@ -901,7 +901,7 @@ namespace acad_bimtools.Room
                 while (enumerator.MoveNext())
                 {
                     TypedValue typedValue = enumerator.Current;
-                    if (typedValue.TypeCode == 1000) // DxfCode.ExtendedDataAsciiString
+                    if (typedValue.TypeCode == (short)DxfCode.ExtendedDataAsciiString)
                         return typedValue.Value.ToString();
                 }
             }

@@ -56,7 +56,7 @@ namespace acad_bimtools.Cadastre
                     extensionDict.UpgradeOpen();
                     using (ResultBuffer rb = new ResultBuffer())
                     {
-                        rb.Add(new TypedValue(1, value));
+                        rb.Add(new TypedValue((int)DxfCode.Text, value));
                         xRec.Data = rb;
                         extensionDict.SetAt(name, xRec);
                         tx.AddNewlyCreatedDBObject(xRec, add: true);

@@ -51,8 +51,8 @@ namespace acad_bimtools.Room
             // Create a new result buffer containing our app's identifier
             // and the GUID
             ResultBuffer rb = new ResultBuffer(
-                new TypedValue(1001, appName),
-                new TypedValue(1000, guid)
+                new TypedValue((int)DxfCode.ExtendedDataRegAppName, appName),
+                new TypedValue((int)DxfCode.ExtendedDataAsciiString, guid)
                 );
 
             // Open the entity for write if necessary, then
@@ -984,7 +984,7 @@ namespace acad_bimtools.Room
                 while (rbe.MoveNext())
                 {
                     TypedValue tv = rbe.Current;
-                    if (tv.TypeCode == 1000)
+                    if (tv.TypeCode == (short)DxfCode.ExtendedDataAsciiString)
                     {
                         return tv.Value.ToString();
                     }

@@ -10,7 +10,6 @@ using System.Text;
 using System.Security.Cryptography;
 using Microsoft.Win32;
 
-using performPic = System.Drawing.Image;
 using ZwSoft.ZwCAD.ApplicationServices;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.Runtime;

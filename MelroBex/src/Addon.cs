@@ -134,7 +134,7 @@ namespace MelroBex
 			};
 			d_showApproval = (text, title) =>
 			{
-				return (int)OnApproval(text, title);
+				return (int)OnApproval(title, text);
 			};
 			d_showAlert = (text, title) =>
 			{

@@ -22,6 +22,7 @@ public class CadastreTests
 			string module = zwcad.Module(8129215);
 			foreach (string file in Directory.GetFiles(Data))
 				File.Copy(file, Path.Combine(module, Path.GetFileName(file)));
+			File.Copy(Path.Combine(Data, "points.svg"), Path.Combine(module, "points_copy.svg"));	// two maps of one size
 			// the system's URL opener, logging what it opens
 			string bin = Directory.CreateDirectory(Path.Combine(zwcad.Folder, "bin")).FullName;
 			string opened = Path.Combine(zwcad.Folder, "opened.log");
@@ -46,7 +47,14 @@ public class CadastreTests
 			Assert.Contains("MissingSymbol:BT_symbol_2002", output);
 			Assert.Contains("MissingSymbol:BT_symbol_arrow", output);
 			// points.svg has no transform file
-			Assert.Contains("LINE  Layer: \"BT_body\"  Handle = 21\n      from X=1 Y=2 Z=0  to X=3 Y=4 Z=0", output);
+			Assert.Contains("LINE  Layer: \"BT_body\"  Handle = 22\n      from X=1 Y=2 Z=0  to X=3 Y=4 Z=0", output);
+			Assert.Equal(3, output.Split(new[] { "to X=3 Y=4 Z=0" }, StringSplitOptions.None).Length);
+			// its second subpath moves relative to the first one's end; its symbol's two subpaths are not joined into a third polyline
+			Assert.Contains("at point X=13 Y=12\n      at point X=14 Y=12", output);
+			Assert.Contains("Block \"BT_symbol_2003\":\n  LWPOLYLINE", output);
+			Assert.DoesNotContain("Open, 4 vertices", output);
+			// its image is scaled by 2 and 3
+			Assert.Contains("image \".\\ortho.png\"  origin X=0 Y=0 Z=0  width 8  height 6", output);
 			Assert.Empty(Directory.GetFiles(Path.Combine(zwcad.Folder, "config", "SolveRia Tools", "Files"), "*.svg"));
 
 			for (int i = 0; i < 50 && !File.Exists(opened); i++)
@@ -76,6 +84,11 @@ public class CadastreTests
 		segments = new SvgPath { Coords = "M 0 0 A 5 5 0 1 1 5 0 A 1 1 0 0 0 15 0" }.GetSegments().ToList();
 		Assert.Equal(Math.Tan(5 * Math.PI / 12), segments[1].ArcParams.Bulge, 6);
 		Assert.Equal(-1, segments[2].ArcParams.Bulge, 6);
+
+		// numbers in exponent form, separated by a sign only, packed arc flags; each Z returns to its own subpath's start
+		segments = new SvgPath { Coords = "M1e1-5L2-3Z m1 1a5 5 0 0110 0Z" }.GetSegments().ToList();
+		Assert.Equal(new[] { "10,-5", "2,-3", "10,-5", "11,-4", "21,-4", "11,-4" }, segments.Select(s => s.Coords.X + "," + s.Coords.Y));
+		Assert.Equal(1, segments[4].ArcParams.Bulge, 6);
 
 		var subPaths = new SvgPath { Id = "7", Coords = "M 0 0 L 1 1 M 5 5 L 6 6 Z" }.GetSubPaths().ToList();
 		Assert.Equal(new[] { "M 0 0 L 1 1", "M 5 5 L 6 6 Z" }, subPaths.Select(p => p.Coords));

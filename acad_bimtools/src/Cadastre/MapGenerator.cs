@@ -290,6 +290,7 @@ namespace acad_bimtools.Cadastre
             catch(Exception e)
             {
                 Console.WriteLine(e.StackTrace);
+                throw;
             }
         
             Point symbOrigin = new Point {X = 0, Y = 0};
@@ -324,7 +325,8 @@ namespace acad_bimtools.Cadastre
                                         CreateAndAddPolyline(group, subpath, lineColor, symbOrigin, symbMul, lid, symbDef, tx, targetDoc, false);
                                     }
                                 }
-                                CreateAndAddPolyline(group, path, lineColor, symbOrigin, symbMul, lid, symbDef, tx, targetDoc, false);
+                                else
+                                    CreateAndAddPolyline(group, path, lineColor, symbOrigin, symbMul, lid, symbDef, tx, targetDoc, false);
 
                             }
                         }
@@ -821,6 +823,7 @@ namespace acad_bimtools.Cadastre
                             }
                             catch
                             {
+                                def.Dispose();
                                 return false;
                             }
 
@@ -853,7 +856,7 @@ namespace acad_bimtools.Cadastre
                                     Vector3d vecU = new Vector3d(width, 0, 0);
 
                                     // direction of vector that define the columns of raster image data in the world coordinate that is y - axis
-                                    Vector3d vecV = new Vector3d(0, height, 0);
+                                    Vector3d vecV = new Vector3d(0, height * scaleY / scaleX, 0); // the scaling below is uniform (scaleX)
                                     Point3d imgOrigin = new Point3d(image.X,image.Y,0);
                                     CoordinateSystem3d imgOrientation = new CoordinateSystem3d(imgOrigin,vecU,vecV);
                                     

@@ -18,7 +18,8 @@ namespace acad_bimtools.Cadastre
 
             if(vfkFile.Parameters!=null)
             {
-                int.TryParse(vfkFile.Parameters["units"], out units);
+                if (!int.TryParse(vfkFile.Parameters["units"], out units))
+                    units = 1;
 
                 bOriginAtCentre = (vfkFile.Parameters["origin"] == "1");
             }

@@ -117,13 +117,13 @@ namespace TalriTor.Addon
                 {
                     if (file.EndsWith(".pat"))
                     {
-                        finalFiles.Add(Settings.Instance.FilesDir + file);
                         FileCopy(Path.Combine(downloadedFilePath, file), Path.Combine(Settings.Instance.HatchDir, file));
+                        finalFiles.Add(Settings.Instance.HatchDir + file);
                     }
                     else if (!file.EndsWith(".vfk"))
                     {
-                        finalFiles.Add(Settings.Instance.FilesDir + file);
                         FileCopy(Path.Combine(downloadedFilePath, file), Path.Combine(Settings.Instance.FilesDir, file));
+                        finalFiles.Add(Settings.Instance.FilesDir + file);
                     }
                 }
                 catch (Exception)
@@ -212,13 +212,13 @@ namespace TalriTor.Addon
                     IEnumerable<string> svgs = GetExtractedFiles().Where(x => x.EndsWith(".svg"));
                     IEnumerable<string> imgs = GetExtractedFiles().Where(x => x.EndsWith(".png") || x.EndsWith(".jpg"));
 
-                    Dictionary<long, string> fileSizes = new Dictionary<long, string>();
+                    List<KeyValuePair<long, string>> fileSizes = new List<KeyValuePair<long, string>>(); // two files may have one size
                     foreach (var svgPath in svgs)
                     {
                         FileInfo fi = new FileInfo(svgPath);
                         long fileSize = fi.Length;
 
-                        fileSizes.Add(fileSize, svgPath);
+                        fileSizes.Add(new KeyValuePair<long, string>(fileSize, svgPath));
                     }
 
                     int counter = 0;

@@ -258,6 +258,7 @@ namespace acad_bimtools.Cadastre
             catch (Exception ex)
             {
                 Console.WriteLine(ex.StackTrace);
+                throw;
             }
               
 
@@ -296,9 +297,11 @@ namespace acad_bimtools.Cadastre
                                             targetDoc);
                                     }
                                 }
-
-                                CreateAndAddPolyline(group, path, clr, symPoint, symScale, layerId, btr, tx,
-                                    targetDoc);
+                                else
+                                {
+                                    CreateAndAddPolyline(group, path, clr, symPoint, symScale, layerId, btr, tx,
+                                        targetDoc);
+                                }
                             }
                         }
 
@@ -794,6 +797,7 @@ namespace acad_bimtools.Cadastre
                         }
                         catch
                         {
+                            acRasterDef.Dispose();
                             return false;
                         }
                         imageDict.UpgradeOpen();
@@ -821,7 +825,7 @@ namespace acad_bimtools.Cadastre
                                 double dXSizeInDrawingUnits = acRaster.ImageWidth;
                                 double dYSizeInDrawingUnits = acRaster.ImageHeight;
                                 Vector3d ptXAxisOrient = new Vector3d(dXSizeInDrawingUnits, 0, 0);
-                                Vector3d ptYAxisOrient = new Vector3d(0, dYSizeInDrawingUnits, 0);
+                                Vector3d ptYAxisOrient = new Vector3d(0, dYSizeInDrawingUnits * sclY / sclX, 0); // the scaling below is uniform (sclX)
 
                                 Point3d insertPoint = new Point3d(image.X, image.Y, 0);
 

@@ -19,7 +19,10 @@ namespace acad_bimtools.Cadastre
             var moveOrigin = false;
             if (vfkFile.Parameters != null)
             {
-                int.TryParse(vfkFile.Parameters["units"], out unit);
+                if (!int.TryParse(vfkFile.Parameters["units"], out unit))
+                {
+                    unit = 1;
+                }
                 moveOrigin = vfkFile.Parameters["origin"] == "1";
             }
 

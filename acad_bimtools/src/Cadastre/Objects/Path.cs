@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 using System.Windows.Media;
@@ -56,15 +57,20 @@ namespace acad_bimtools.Cadastre.Objects
         [XmlAttribute("d")]
         public string Coords { get; set; }
         public bool Closed { get; set; }
+        // where the path's pen stands before its first command: the end of the previous subpath
+        private Point origin;
+
+        // an SVG number: a sign, digits with a point, an exponent; numbers may follow without a separator (10-5, 1.5.5)
+        private const string Number = @"[+-]?(?:\d+\.?\d*|\.\d+)(?:[eE][+-]?\d+)?";
 
         public IEnumerable<PathSegment> GetSegments()
         {
             if (Coords.TrimEnd().EndsWith("Z", StringComparison.OrdinalIgnoreCase)) Closed = true;
 
-            var tokenMatches = Regex.Matches(Coords, @"([MmLlHhVvCcSsQqTtAaZz])([^a-zA-Z]*)");
+            var tokenMatches = Regex.Matches(Coords, @"([MmLlHhVvCcSsQqTtAaZz])([^a-df-zA-DF-Z]*)");
             var pathSegments = new List<PathSegment>();
 
-            Point start = new Point() { X = 0, Y = 0 };
+            Point start = origin ?? new Point() { X = 0, Y = 0 };
             Point firstPoint = null;
             bool isFirstMove = true;
 
@@ -74,18 +80,17 @@ namespace acad_bimtools.Cadastre.Objects
                 {
                     string token = match.Groups[1].Value;
                     string parameters = match.Groups[2].Value.Trim();
-                    var tokenParameters = Regex.Split(parameters, @"[\s,]+");
+                    if (token == "a" || token == "A") // arc flags may be packed: 0110 is 0, 1, 10
+                        parameters = Regex.Replace(parameters, $@"\G[\s,]*({Number})[\s,]*({Number})[\s,]*({Number})[\s,]*([01])[\s,]*([01])[\s,]*({Number})[\s,]*({Number})", "$1 $2 $3 $4 $5 $6 $7 ");
+                    var tokenParameters = Regex.Matches(parameters, Number).Cast<Match>().Select(number => number.Value).ToArray();
 
                     switch (token)
                     {
                         case "m":
                         case "M":
                             start = ParseMoveTo(tokenParameters, token == "m", start, pathSegments, isFirstMove);
-                            if (isFirstMove)
-                            {
-                                firstPoint = start;
-                                isFirstMove = false;
-                            }
+                            firstPoint = start; // Z returns to the start of the current subpath
+                            isFirstMove = false;
                             break;
                         case "l":
                         case "L":
@@ -104,7 +109,7 @@ namespace acad_bimtools.Cadastre.Objects
                                     Coords = firstPoint,
                                     IsArc = false
                                 });
-                                start = firstPoint; // Update current point to the first point
+                                start = firstPoint; // Update current point to the subpath's first point
                             }
                             break;
                         default:
@@ -223,10 +228,15 @@ namespace acad_bimtools.Cadastre.Objects
         public IEnumerable<Path> GetSubPaths()
         {
             var paths = Regex.Split(Coords, @"(?=[Mm])");
+            Point current = null;
             foreach (var path in paths)
             {
                 if (!string.IsNullOrWhiteSpace(path))
-                    yield return new Path() { Coords = path.Trim(), Id = this.Id, Style = this.Style };
+                {
+                    var subPath = new Path() { Coords = path.Trim(), Id = this.Id, Style = this.Style, origin = current };
+                    current = subPath.GetSegments().LastOrDefault()?.Coords ?? current;
+                    yield return subPath;
+                }
             }
         }
     }

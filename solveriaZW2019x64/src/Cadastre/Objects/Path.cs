@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 
@@ -49,6 +50,11 @@ namespace acad_bimtools.Cadastre.Objects
         [XmlAttribute("d")]
         public string Coords { get; set; }
         public bool Closed { get; set; }
+        // where the path's pen stands before its first command: the end of the previous subpath
+        private Point origin;
+
+        // an SVG number: a sign, digits with a point, an exponent; numbers may follow without a separator (10-5, 1.5.5)
+        private const string Number = @"[+-]?(?:\d+\.?\d*|\.\d+)(?:[eE][+-]?\d+)?";
 
         public IEnumerable<PathSegment> GetSegments()
         {
@@ -56,9 +62,9 @@ namespace acad_bimtools.Cadastre.Objects
             {
                 Closed = true;
             }
-            var matches = Regex.Matches(Coords, @"([MmLlHhVvCcSsQqTtAaZz])([^a-zA-Z]*)");
+            var matches = Regex.Matches(Coords, @"([MmLlHhVvCcSsQqTtAaZz])([^a-df-zA-DF-Z]*)");
             List<PathSegment> pathSegments = new List<PathSegment>();
-            Point currentCoords = new Point { X = 0, Y = 0 };
+            Point currentCoords = origin ?? new Point { X = 0, Y = 0 };
             Point initialCoords = null;
             bool isFirstMove = true;
             if (matches.Count > 0)
@@ -67,17 +73,18 @@ namespace acad_bimtools.Cadastre.Objects
                 {
                     var command = match.Groups[1].Value;
                     var parameters = match.Groups[2].Value.Trim();
-                    var tokens = Regex.Split(parameters, @"[\s,]+");
+                    if (command == "A" || command == "a") // arc flags may be packed: 0110 is 0, 1, 10
+                    {
+                        parameters = Regex.Replace(parameters, $@"\G[\s,]*({Number})[\s,]*({Number})[\s,]*({Number})[\s,]*([01])[\s,]*([01])[\s,]*({Number})[\s,]*({Number})", "$1 $2 $3 $4 $5 $6 $7 ");
+                    }
+                    var tokens = Regex.Matches(parameters, Number).Cast<Match>().Select(number => number.Value).ToArray();
                     switch (command)
                     {
                         case "M":
                         case "m":
                             currentCoords = ParseMoveTo(tokens, command == "m", currentCoords, pathSegments, isFirstMove);
-                            if (isFirstMove)
-                            {
-                                initialCoords = currentCoords;
-                                isFirstMove = false;
-                            }
+                            initialCoords = currentCoords; // Z returns to the start of the current subpath
+                            isFirstMove = false;
                             break;
                         case "L":
                         case "l":
@@ -203,12 +210,14 @@ namespace acad_bimtools.Cadastre.Objects
         public IEnumerable<Path> GetSubPaths()
         {
             var subPaths = System.Text.RegularExpressions.Regex.Split(Coords, @"(?=[Mm])");
-            
+            Point current = null;
             foreach (var path in subPaths)
             {
                 if (!string.IsNullOrWhiteSpace(path))
                 {
-                    yield return new Path { Coords = path.Trim(), Id = Id, Style = Style };
+                    var subPath = new Path { Coords = path.Trim(), Id = Id, Style = Style, origin = current };
+                    current = subPath.GetSegments().LastOrDefault()?.Coords ?? current;
+                    yield return subPath;
                 }
             }
         }

@@ -86,13 +86,13 @@ namespace TalriTor.Addon
                 {
                     if (entry.EndsWith(".pat"))
                     {
-                        extractedFiles.Add(acad_bimtools.Settings.Instance.FilesDir + entry);
                         FileCopy(Path.Combine(downloadedFilePath, entry), Path.Combine(acad_bimtools.Settings.Instance.HatchDir, entry));
+                        extractedFiles.Add(acad_bimtools.Settings.Instance.HatchDir + entry);
                     }
                     else if (!entry.EndsWith(".vfk"))
                     {
-                        extractedFiles.Add(acad_bimtools.Settings.Instance.FilesDir + entry);
                         FileCopy(Path.Combine(downloadedFilePath, entry), Path.Combine(acad_bimtools.Settings.Instance.FilesDir, entry));
+                        extractedFiles.Add(acad_bimtools.Settings.Instance.FilesDir + entry);
                     }
                 }
                 catch (Exception ) { }
@@ -166,12 +166,12 @@ namespace TalriTor.Addon
                 {
                     var svgFiles = GetExtractedFiles().Where(x => x.EndsWith(".svg"));
                     var additionalFiles = GetExtractedFiles().Where(x => x.EndsWith(".png") || x.EndsWith(".jpg"));
-                    Dictionary<long, string> dict = new Dictionary<long, string>();
+                    List<KeyValuePair<long, string>> dict = new List<KeyValuePair<long, string>>(); // two files may have one size
                     foreach (var currentSvgFile in svgFiles)
                     {
                         var fileInfo = new FileInfo(currentSvgFile);
                         var fileSize = fileInfo.Length;
-                        dict.Add(fileSize,currentSvgFile);
+                        dict.Add(new KeyValuePair<long, string>(fileSize, currentSvgFile));
                     }
                     int i = 0;
                     bool updateZoom = false;

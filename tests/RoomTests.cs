@@ -48,7 +48,8 @@ public class RoomTests
 		using (var zwcad = new ZwcadHost())
 		{
 			string output = zwcad.Run("BTTABROOM\n1\n" + Kitchen + "PLINE\n5000,0\n7000,0\n7000,2000\n5000,2000\nC\nPLINE\n0,9000\n100,9000\n\n" +
-				"BTROOMTAG\nE\n\n11\n2000,1500\nBTROOMTAG\nF\n\n1\n6000,1000\nBTROOMTAG\n10\nBTTABROOM\n3\nBTROOMTAG\nE\n\n11\n2500,1500\nLIST\nQUIT\n");
+				"BTROOMTAG\nE\n\n11\n2000,1500\nBTROOMTAG\nF\n\n1\n6000,1000\nBTROOMTAG\n10\nBTTABROOM\n3\nBTROOMTAG\nE\n\n11\n2500,1500\n" +
+				"BTROOMTAG\nF\n\nA(\n6000,1000\nBTROOMTAG\nF\n\nA(\n6500,1000\nLIST\nQUIT\n");
 
 			Assert.Contains("RoomLabelNotFound", output);
 			Assert.Contains("CISLO_MISTNOSTI = \"11.01\"", output);
@@ -57,6 +58,8 @@ public class RoomTests
 			Assert.Contains("RoomLabelLevelNotFound", output);
 			// a polyline tagged again takes the new tag
 			Assert.Contains("CISLO_MISTNOSTI = \"11.02\"", output);
+			// a level named with characters that are special in patterns
+			Assert.Contains("CISLO_MISTNOSTI = \"A(.02\"", output);
 		}
 	}
 }

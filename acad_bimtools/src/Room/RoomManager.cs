@@ -130,6 +130,7 @@ namespace acad_bimtools.Room
                 {
                     string plIntPtr = pl.Id.OldIdPtr.ToString();
                     double plarea = pl.Area;
+                    doc.Database.ObjectModified -= new ObjectEventHandler(ObjectModified); // listen once
                     doc.Database.ObjectModified +=
                         new ObjectEventHandler(ObjectModified);
 
@@ -287,6 +288,7 @@ namespace acad_bimtools.Room
 
         public static void ReloadExtensionDictionary(Document doc,Transaction tx)
         {
+            doc.Database.ObjectModified -= new ObjectEventHandler(ObjectModified); // listen once
             doc.Database.ObjectModified +=
                                 new ObjectEventHandler(ObjectModified);
 
@@ -428,7 +430,7 @@ namespace acad_bimtools.Room
         {
             CleanupDictionary(doc,tx);
             string value = "";
-            foreach (KeyValuePair<IntPtr, IntPtr> pair in mCurveIdToTextRefId)
+            foreach (KeyValuePair<IntPtr, IntPtr> pair in mCurveIdToTextRefId.ToList()) // a copy: failed pairs are removed
             {
                 try
                 {
@@ -443,7 +445,7 @@ namespace acad_bimtools.Room
             }
 
             string tableValue = "";
-            foreach (KeyValuePair<ObjectId, TableData> pair in mTables)
+            foreach (KeyValuePair<ObjectId, TableData> pair in mTables.ToList()) // a copy: failed tables are removed
             {
                 try
                 {
@@ -675,7 +677,7 @@ namespace acad_bimtools.Room
                             {
                                 if (attreRef.TextString.StartsWith(level + "."))
                                 {
-                                    string roomNumber = Regex.Replace(attreRef.TextString, "^" + level + "\\.", string.Empty);
+                                    string roomNumber = Regex.Replace(attreRef.TextString, "^" + Regex.Escape(level) + "\\.", string.Empty);
                                     Match matchRoomNumber = Regex.Match(attreRef.TextString, @"\d{2}$");
                                     if (matchRoomNumber.Success)
                                     {
@@ -974,7 +976,6 @@ namespace acad_bimtools.Room
                         plineId = FindPolylineByGUID(appName, doc, id, tx);
                     }
                     var plin = tx.GetObject(plineId, OpenMode.ForRead) as Polyline;
-                    totalArea += plin.Area;
                     tb.Cells[i, 0].TextString = $@"%<\AcObjProp Object(%<\_ObjId {attrs["CISLO_MISTNOSTI"].OldIdPtr.ToString()}>%).TextString>%";
                     // name
                     tb.Cells[i, 1].TextString = $@"%<\AcObjProp Object(%<\_ObjId {attrs["NAZEV_MISTNOSTI"].OldIdPtr.ToString()}>%).TextString>%";
@@ -989,10 +990,12 @@ namespace acad_bimtools.Room
                     tb.Rows[i].Height = headerHeight;
                     (tb.Rows[i] as CellRange).Alignment = CellAlignment.MiddleCenter;
                     (tb.Cells[i, 1] as CellRange).Alignment = CellAlignment.MiddleLeft;
+                    totalArea += plin.Area; // the total sums the rows filled
 
                     i++;
                 }
                 catch (Exception e) { 
+                    doc.Editor.WriteMessage(e.Message + "\n");
                 }
             }
 

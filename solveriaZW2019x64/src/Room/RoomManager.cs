@@ -149,6 +149,7 @@ namespace acad_bimtools.Room
                     var curveArea = curve.Area;
 
 
+                    doc.Database.ObjectModified -= new ObjectEventHandler(ObjectModified); // listen once
                     doc.Database.ObjectModified += new ObjectEventHandler(ObjectModified);
 
                     BlockReference blockReference = new BlockReference(new Point3d(), blockTableRecord.ObjectId);
@@ -293,7 +294,8 @@ namespace acad_bimtools.Room
         // Reload the dictionary for a drawing
         public static void ReloadExtensionDictionary(Document doc, Transaction tx)
         {
-            // listen for changes
+            // listen for changes, once
+            doc.Database.ObjectModified -= new ObjectEventHandler(ObjectModified);
             doc.Database.ObjectModified += new ObjectEventHandler(ObjectModified);
 
             try
@@ -447,7 +449,7 @@ namespace acad_bimtools.Room
             CleanupDictionary(doc, tx);
             // Create a string to hold our output
             string value = "";
-            foreach (var item in mCurveIdToTextRefId)
+            foreach (var item in mCurveIdToTextRefId.ToList()) // a copy: failed items are removed
             {
                 try
                 {
@@ -462,7 +464,7 @@ namespace acad_bimtools.Room
 
             // Create a string to hold our Table output
             string tableValues = "";
-            foreach (var item in mTables)
+            foreach (var item in mTables.ToList()) // a copy: failed tables are removed
             {
                 
                 try
@@ -734,7 +736,7 @@ namespace acad_bimtools.Room
                                 if (attr.TextString.StartsWith(level + "."))
                                 {
 
-                                    var cleaned = System.Text.RegularExpressions.Regex.Replace(attr.TextString, "^" + level+@"\.", String.Empty);
+                                    var cleaned = System.Text.RegularExpressions.Regex.Replace(attr.TextString, "^" + System.Text.RegularExpressions.Regex.Escape(level) + @"\.", String.Empty);
                                     var match = System.Text.RegularExpressions.Regex.Match(attr.TextString, @"\d{2}$");
                                     if (match.Success)
                                     {
@@ -1068,7 +1070,6 @@ namespace acad_bimtools.Room
 
 
                     var curve = tx.GetObject(curveId, OpenMode.ForRead) as Polyline;
-                    area = area + curve.Area;
 
                     // fill table data
                     tb.Cells[rowNr, 0].TextString = string.Format(@"%<\AcObjProp Object(%<\_ObjId {0}>%).TextString>%",
@@ -1088,12 +1089,13 @@ namespace acad_bimtools.Room
                     tb.Rows[rowNr].Height = RowHeight;
                     ((CellRange)tb.Rows[rowNr]).Alignment = CellAlignment.MiddleCenter;
                     ((CellRange)tb.Cells[rowNr, 1]).Alignment = CellAlignment.MiddleLeft;
+                    area = area + curve.Area; // the total sums the rows filled
 
                     rowNr++;
                 }
                 catch (Exception e)
                 {
-
+                    doc.Editor.WriteMessage(e.Message + "\n");
                 }
 
             }

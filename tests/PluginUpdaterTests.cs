@@ -13,7 +13,8 @@ public class PluginUpdaterTests
 	{
 		string updater = Settings.Instance.UpdaterApp;
 		string arguments = updater + ".args";
-		File.WriteAllText(updater, "#!/bin/sh\necho \"$@\" > \"$0.args\"\n");
+		// it writes more than a pipe holds before it records its arguments
+		File.WriteAllText(updater, "#!/bin/sh\nhead -c 100000 /dev/zero && echo \"$@\" > \"$0.args\"\n");
 		Process.Start("chmod", "+x \"" + updater + "\"").WaitForExit();
 		try
 		{

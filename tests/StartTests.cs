@@ -38,6 +38,11 @@ public class StartTests
 			zwcad.Run("QUIT\n");
 
 			Assert.Equal(Aliases("CADASTRE=BTCADASTRE", "DETAILS=BTDETAILS", "SANDWICHES=BTSANDWICHES"), File.ReadAllText(pgp));
+
+			// a file whose last line has no line end keeps that line
+			File.WriteAllText(pgp, Pgp.TrimEnd());
+			zwcad.Run("QUIT\n");
+			Assert.Equal(Aliases("CADASTRE=BTCADASTRE", "DETAILS=BTDETAILS", "SANDWICHES=BTSANDWICHES"), File.ReadAllText(pgp));
 		}
 	}
 }

@@ -172,6 +172,8 @@ namespace acad_bimtools
 					ss += kEndTag + "\r\n";
 					ASCIIEncoding enc = new ASCIIEncoding();
 					byte[] ssBytes = enc.GetBytes(ss);
+					if (resultBytes.Length == 0 || resultBytes[resultBytes.Length - 1] != '\n') // the block is written over the file's last line end
+						resultBytes = resultBytes.Concat(enc.GetBytes("\r\n")).ToArray();
 					int oldSize = resultBytes.Length;
 					Array.Resize<byte>(ref resultBytes, resultBytes.Length + ssBytes.Length - 1);
 					Array.Copy(ssBytes, 0, resultBytes, oldSize - 1, ssBytes.Length);
@@ -488,7 +490,7 @@ namespace acad_bimtools
 						try
 						{
 							string filepath = Settings.Instance.getCuixFile(tmp_lang);
-							Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\n" + filepath);
+							Application.DocumentManager.MdiActiveDocument?.Editor.WriteMessage("\n" + filepath);
 							m.Load(filepath, System.Type.Missing);
 							break;
 						}
@@ -497,13 +499,13 @@ namespace acad_bimtools
 							try
 							{
 								string filepath = Settings.Instance.getZWMenuFile(tmp_lang);
-								Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\n" + filepath);
+								Application.DocumentManager.MdiActiveDocument?.Editor.WriteMessage("\n" + filepath);
 								m.Load(filepath, System.Type.Missing);
 								break;
 							}
 							catch (System.Exception ex)
 							{
-								Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\n" + LocalizationManager.GetString("ErrIconsNotLoaded"));
+								Application.DocumentManager.MdiActiveDocument?.Editor.WriteMessage("\n" + LocalizationManager.GetString("ErrIconsNotLoaded"));
 							}
 						}
 					}
@@ -520,7 +522,7 @@ namespace acad_bimtools
 					}
 					catch
 					{
-						Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\n" + LocalizationManager.GetString("ErrIconsNotLoaded"));
+						Application.DocumentManager.MdiActiveDocument?.Editor.WriteMessage("\n" + LocalizationManager.GetString("ErrIconsNotLoaded"));
 					}
 				}
 			}

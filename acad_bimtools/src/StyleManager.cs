@@ -50,7 +50,7 @@ namespace acad_bimtools {
             tr.Commit();
           }
         }
-      } catch {
+      } catch (Exception ex) {
         if (attemptNr == 0) {
           doc.Editor.WriteMessage("Could not create TextStyle " + fontName);
           return CreateTextStyle(doc, name, fontSize, DEFAULT_FONT, isBold, isItalic, scale, 1);
@@ -58,13 +58,14 @@ namespace acad_bimtools {
           doc.Editor.WriteMessage("Could not create TextStyle " + fontName);
           return CreateTextStyle(doc, name, fontSize, DEFAULT_FONT_2, isBold, isItalic, scale, 2);
         } else if (attemptNr < 20) {
-          var installedFontCollection = new InstalledFontCollection();
-          var fontFamilies = installedFontCollection.Families;
+          using (var installedFontCollection = new InstalledFontCollection()) {
+            var fontFamilies = installedFontCollection.Families;
 
-          doc.Editor.WriteMessage("Could not create TextStyle " + fontName);
-          return CreateTextStyle(doc, name, fontSize, fontFamilies[attemptNr].Name, isBold, isItalic, scale, attemptNr + 1);
+            doc.Editor.WriteMessage("Could not create TextStyle " + fontName);
+            return CreateTextStyle(doc, name, fontSize, fontFamilies[attemptNr].Name, isBold, isItalic, scale, attemptNr + 1);
+          }
         } else {
-          throw new Exception("Could not create TextStyle " + fontName);
+          throw new Exception("Could not create TextStyle " + fontName, ex);
         }
       }
       return retId;

@@ -25,8 +25,8 @@ namespace acad_bimtools {
         } else {
           throw new FileNotFoundException(String.Format(MelroBex.LocalizationManager.GetString("ErrFileNameNotFound"), file.ToString()));
         }
-      } catch (Exception ex) {
-        throw new Exception(ex.Message);
+      } catch (Exception) {
+        throw;
       }
     }
 

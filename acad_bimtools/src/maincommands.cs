@@ -126,8 +126,8 @@ namespace acad_bimtools {
         [CommandMethod("BTSETTINGS_LOCAL", CommandFlags.Modal)]
         public void SettingLocal() {
             this.SetLocaleCulture();
-            var s = new acad_bimtools.Setting.SettingForm();
-            ZwSoft.ZwCAD.ApplicationServices.Application.ShowModalDialog(ZwSoft.ZwCAD.ApplicationServices.Application.MainWindow.Handle, new acad_bimtools.Setting.SettingForm());
+            using (var s = new acad_bimtools.Setting.SettingForm())
+                ZwSoft.ZwCAD.ApplicationServices.Application.ShowModalDialog(ZwSoft.ZwCAD.ApplicationServices.Application.MainWindow.Handle, s);
         }
 
         private string roomBlockName = "BT_mistnost_popisek";

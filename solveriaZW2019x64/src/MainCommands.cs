@@ -204,8 +204,10 @@ namespace acad_bimtools
         public void SettingLocal()
         {
             SetLocaleCulture();
-            SettingForm setForm = new SettingForm();
-            Application.ShowModalDialog(Application.MainWindow.Handle, setForm);
+            using (SettingForm setForm = new SettingForm())
+            {
+                Application.ShowModalDialog(Application.MainWindow.Handle, setForm);
+            }
         }
 
         #region ROOM

@@ -63,7 +63,7 @@ namespace acad_bimtools
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
                 if (attemptNr == 0)
                 {
@@ -77,13 +77,15 @@ namespace acad_bimtools
                 }
                 else if (attemptNr < 20)
                 {
-                    System.Drawing.Text.InstalledFontCollection fontCollection = new System.Drawing.Text.InstalledFontCollection();
-                    FontFamily[] ffs = fontCollection.Families;
-                    doc.Editor.WriteMessage("Could not create TextStyle " + fontName);
-                    return CreateTextStyle(doc, name, fontSize, ffs[attemptNr].Name, isBold, isItalic, scale, attemptNr + 1);
+                    using (System.Drawing.Text.InstalledFontCollection fontCollection = new System.Drawing.Text.InstalledFontCollection())
+                    {
+                        FontFamily[] ffs = fontCollection.Families;
+                        doc.Editor.WriteMessage("Could not create TextStyle " + fontName);
+                        return CreateTextStyle(doc, name, fontSize, ffs[attemptNr].Name, isBold, isItalic, scale, attemptNr + 1);
+                    }
                 }
                 else
-                    throw new Exception("Could not create TextStyle " + fontName);
+                    throw new Exception("Could not create TextStyle " + fontName, ex); // the last attempt's error
             }
             return textStyle;
         }

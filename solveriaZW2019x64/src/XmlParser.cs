@@ -39,9 +39,9 @@ namespace acad_bimtools
                 else
                     throw new FileNotFoundException(string.Format(LocalizationManager.GetString("ErrFileNameNotFound"), file.ToString()));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                throw new Exception(ex.Message);
+                throw;
             }
         }
     }

@@ -39,6 +39,7 @@ namespace acad_bimtools.PluginUpdater
             p.StartInfo.UseShellExecute = false;
             p.StartInfo.CreateNoWindow = true;
             p.Start();
+            p.BeginOutputReadLine(); // drain the redirected output, or a full pipe stops the updater
         }
 
         public IEnumerable<Plugin> GetPlugins()

@@ -35,10 +35,10 @@ namespace acad_bimtools.Sandwich
             if (fileArgs.XmlFile != null && System.IO.File.Exists(fileArgs.XmlFile))
             {
                 sandwich = XmlParser.DeserializeElement<Objects.Sandwich>(fileArgs.XmlFile);
-                if (sandwich == null)
-                {
-                    throw new Exception("\n" + LocalizationManager.GetString("ErrSandwichDataNotFound", '\n'));
-                }
+            }
+            if (sandwich == null) // no XML file, or no sandwich in it
+            {
+                throw new Exception("\n" + LocalizationManager.GetString("ErrSandwichDataNotFound", '\n'));
             }
             double textHeight = sandwich.Scale * 2;
             double markHeight = sandwich.Scale * 3;

@@ -43,6 +43,7 @@ namespace acad_bimtools.PluginUpdater
             process.StartInfo.UseShellExecute = false;
             process.StartInfo.CreateNoWindow = true;
             process.Start();
+            process.BeginOutputReadLine(); // drain the redirected output, or a full pipe stops the updater
         }
 
         public IEnumerable<Plugin> GetPlugins()

@@ -79,6 +79,7 @@ namespace TalriTor.Addon
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show(ex.Message + "\n" + ex.InnerException?.Message);
+                if (!callback.IsCompleted) callback.Completed(-1);
             }
         }
 
@@ -122,6 +123,7 @@ namespace TalriTor.Addon
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show(ex.Message + "\n" + ex.InnerException?.Message);
+                if (!callback.IsCompleted) callback.Completed(-1);
             }
             }
     }

@@ -67,6 +67,10 @@ namespace TalriTor.Addon
             catch (System.Exception ex)
             {
                 MessageBox.Show(ex.Message + "\n" + ex.InnerException?.Message);
+                if (!callback.IsCompleted)
+                {
+                    callback.Completed(-1);
+                }
             }
         }
 
@@ -104,6 +108,10 @@ namespace TalriTor.Addon
             catch (System.Exception ex)
             {
                 MessageBox.Show(ex.Message + "\n" + ex.InnerException?.Message);
+                if (!callback.IsCompleted)
+                {
+                    callback.Completed(-1);
+                }
             }
         }
 

@@ -228,14 +228,15 @@ namespace acad_bimtools.Cadastre.Objects
         public IEnumerable<Path> GetSubPaths()
         {
             var paths = Regex.Split(Coords, @"(?=[Mm])");
-            Point current = null;
+            Path previous = null;
             foreach (var path in paths)
             {
                 if (!string.IsNullOrWhiteSpace(path))
                 {
-                    var subPath = new Path() { Coords = path.Trim(), Id = this.Id, Style = this.Style, origin = current };
-                    current = subPath.GetSegments().LastOrDefault()?.Coords ?? current;
-                    yield return subPath;
+                    // a relative moveto starts where the previous subpath ended
+                    Point start = path.TrimStart()[0] == 'm' ? previous?.GetSegments().LastOrDefault()?.Coords : null;
+                    previous = new Path() { Coords = path.Trim(), Id = this.Id, Style = this.Style, origin = start };
+                    yield return previous;
                 }
             }
         }

@@ -16,17 +16,13 @@ namespace acad_bimtools {
     }
 
     public static T DeserializeElement<T>(string file) {
-      try {
-        if (File.Exists(file)) {
-          XmlSerializer xm = new XmlSerializer(typeof(T));
-          using (StreamReader rd = new StreamReader(file)) {
-            return (T)xm.Deserialize(rd);
-          }
-        } else {
-          throw new FileNotFoundException(String.Format(MelroBex.LocalizationManager.GetString("ErrFileNameNotFound"), file.ToString()));
+      if (File.Exists(file)) {
+        XmlSerializer xm = new XmlSerializer(typeof(T));
+        using (StreamReader rd = new StreamReader(file)) {
+          return (T)xm.Deserialize(rd);
         }
-      } catch (Exception) {
-        throw;
+      } else {
+        throw new FileNotFoundException(String.Format(MelroBex.LocalizationManager.GetString("ErrFileNameNotFound"), file.ToString()));
       }
     }
 

@@ -28,21 +28,14 @@ namespace acad_bimtools
         // Deserializes an xml file
         public static T DeserializeElement<T>(string file)
         {
-            try
+            if (File.Exists(file))
             {
-                if (File.Exists(file))
-                {
-                    XmlSerializer serializer = new XmlSerializer(typeof(T));
-                    using (StreamReader sr = new StreamReader(file))
-                        return (T)serializer.Deserialize(sr);
-                }
-                else
-                    throw new FileNotFoundException(string.Format(LocalizationManager.GetString("ErrFileNameNotFound"), file.ToString()));
+                XmlSerializer serializer = new XmlSerializer(typeof(T));
+                using (StreamReader sr = new StreamReader(file))
+                    return (T)serializer.Deserialize(sr);
             }
-            catch (Exception)
-            {
-                throw;
-            }
+            else
+                throw new FileNotFoundException(string.Format(LocalizationManager.GetString("ErrFileNameNotFound"), file.ToString()));
         }
     }
 }
